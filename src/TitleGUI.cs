@@ -424,7 +424,7 @@ public class TitleGUI : MonoBehaviour
 		// setCharaNo in Init. An unowned or level 50 character gets nothing, but the button is
 		// still hidden.
 		case AdfurikunMovieRewardUtility.ADF_MovieStatus.CLOSE:
-				int level = DataBaseManager.Instance.getCharaLevel(CommonManager.Instance.getCharaNo());
+				float level = DataBaseManager.Instance.getCharaLevel(CommonManager.Instance.getCharaNo());
 				if (level == -1)
 				{
 				}
