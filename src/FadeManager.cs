@@ -32,7 +32,7 @@ public class FadeManager : SingletonMonoBehaviour<FadeManager>
 	/// </summary>
 	public void LoadLevel(string scene, float interval)
 	{
-		// A second call while a fade runs would load the scene twice.
+		// A second call while the screen darkens would load a scene twice.
 		if (is_fading)
 		{
 			return;
@@ -51,13 +51,17 @@ public class FadeManager : SingletonMonoBehaviour<FadeManager>
 		}
 		image_fade.color = Color.black;
 		SceneManager.LoadScene(scene);
+		is_fading = false;
 		yield return null;
-		for (float time = interval; time > 0; time -= Time.deltaTime)
+		// A fade started meanwhile takes the image over.
+		for (float time = interval; time > 0 && !is_fading; time -= Time.deltaTime)
 		{
 			image_fade.color = new Color(0, 0, 0, time / interval);
 			yield return null;
 		}
-		image_fade.gameObject.SetActive(false);
-		is_fading = false;
+		if (!is_fading)
+		{
+			image_fade.gameObject.SetActive(false);
+		}
 	}
 }

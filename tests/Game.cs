@@ -17,11 +17,20 @@ public sealed class Game : IDisposable
     private readonly StringWriter output = new StringWriter();
     private readonly TextWriter console = Console.Out;
 
-    public Game(int seed = 1)
+    /// <summary>What the program printed as it started.</summary>
+    public readonly string Started;
+
+    public Game(int seed = 1, string board = null)
     {
         Console.SetOut(output);
         Console.SetError(TextWriter.Null);
+        if (board != null)
+        {
+            Directory.CreateDirectory(Save);
+            File.WriteAllText(Path.Combine(Save, "ranking.txt"), board);
+        }
         Program.Start(Save, seed);
+        Started = output.ToString();
     }
 
     /// <summary>Starts the program again on the same save folder.</summary>
@@ -53,11 +62,55 @@ public sealed class Game : IDisposable
         return tiles;
     }
 
-    /// <summary>From the title: past the first-play tutorial into a game, its board laid.</summary>
+    /// <summary>From the title into a game (past the tutorial on the first play), its board laid.</summary>
     public void StartPlay()
     {
-        Do("wait 1", "click OnPlay", "wait 1", "click OnTutorialClose", "wait 3");
+        Do("wait 1", "click OnPlay", "wait 1");
+        if (Application.loadedLevelName == "title")
+        {
+            Do("click OnTutorialClose", "wait 1");
+        }
+        Do("wait 2");
         Assert.Equal("play", Application.loadedLevelName);
+    }
+
+    /// <summary>In play: lets the gauge run out, answers the name prompt if one comes, and waits
+    /// for the result screen.</summary>
+    public string PlayOut(string name = null)
+    {
+        string printed = string.Empty;
+        for (int second = 0; second < 40 && Application.loadedLevelName == "play"; second++)
+        {
+            printed += Do("wait 1");
+            if (Runner.Active("ImageName") != null)
+            {
+                printed += Do("wait 1", "type InputFieldName " + name, "click OnNameOk");
+            }
+        }
+        Assert.Equal("result", Application.loadedLevelName);
+        return printed;
+    }
+
+    /// <summary>A tile of the board by its name, shown or not.</summary>
+    public PlayerScript Tile(int name) => GameObject.Find("Canvas").transform.FindChild(name.ToString()).GetComponent<PlayerScript>();
+
+    /// <summary>The name of a tile that shows nothing now.</summary>
+    public int EmptyTile()
+    {
+        for (int name = 1; ; name++)
+        {
+            if (Tile(name).getType() == 0)
+            {
+                return name;
+            }
+        }
+    }
+
+    /// <summary>The text an active object shows, from look.</summary>
+    public string TextOf(string path)
+    {
+        Match m = Regex.Match(Do("look"), "(?m)^" + Regex.Escape(path) + " text \"(.*)\"");
+        return m.Success ? m.Groups[1].Value : null;
     }
 
     /// <summary>Touches the lowest number on the board, the one due next.</summary>
