@@ -51,6 +51,14 @@ public sealed class Game : IDisposable
         return output.ToString().Substring(from);
     }
 
+    /// <summary>Calls the game's code directly; gives what it printed.</summary>
+    public string Call(Action action)
+    {
+        int from = output.GetStringBuilder().Length;
+        action();
+        return output.ToString().Substring(from);
+    }
+
     /// <summary>The number tiles on the board: shown number to tile name.</summary>
     public Dictionary<int, string> Tiles()
     {
