@@ -17,10 +17,13 @@ public sealed class Game : IDisposable
     private readonly StringWriter output = new StringWriter();
     private readonly TextWriter console = Console.Out;
 
+    /// <summary>The same draws every run, so that a failure can be run again.</summary>
+    private const int Seed = 1;
+
     /// <summary>What the program printed as it started.</summary>
     public readonly string Started;
 
-    public Game(int seed = 1, string board = null)
+    public Game(string board = null)
     {
         Console.SetOut(output);
         Console.SetError(TextWriter.Null);
@@ -29,15 +32,15 @@ public sealed class Game : IDisposable
             Directory.CreateDirectory(Save);
             File.WriteAllText(Path.Combine(Save, "ranking.txt"), board);
         }
-        Program.Start(Save, seed);
+        Program.Start(Save, Seed);
         Started = output.ToString();
     }
 
     /// <summary>Starts the program again on the same save folder.</summary>
-    public string Restart(int seed = 1)
+    public string Restart()
     {
         int from = output.GetStringBuilder().Length;
-        Program.Start(Save, seed);
+        Program.Start(Save, Seed);
         return output.ToString().Substring(from);
     }
 

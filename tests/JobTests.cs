@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Linq;
 using UnityEngine;
 using Xunit;
 
@@ -44,7 +45,7 @@ public class JobTests
         game.TapNext();
         Assert.Matches("Text\\(Clone\\) text \"<size=50>(Perfect!|Excellent!|Great!|Good)</size>", game.Do("look"));
         game.Do("wait 1");
-        Assert.Equal(new[] { 1, 2 }, game.Tiles().Keys);
+        Assert.Equal(new[] { 1, 2 }, game.Tiles().Keys.OrderBy(n => n));
         int score = int.Parse(game.TextOf("TextScore"));
         Assert.True(score > 100);
         string end = game.PlayOut();
