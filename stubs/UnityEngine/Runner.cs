@@ -83,8 +83,7 @@ namespace UnityEngine
 
         private static void EndOfFrame()
         {
-            foreach (Object obj in Engine.destroy_queue.ToList()) Engine.DestroyNow(obj);
-            Engine.destroy_queue.Clear();
+            DestroyQueued();
             string scene = SceneManagement.SceneManager.pending;
             if (scene == null) return;
             SceneManagement.SceneManager.pending = null;
@@ -92,6 +91,14 @@ namespace UnityEngine
             Application.loadedLevelName = scene;
             Console.WriteLine("scene " + scene);
             Gui = Scenes[scene]();
+            // What the new scene's Awake destroyed is gone before its first frame.
+            DestroyQueued();
+        }
+
+        private static void DestroyQueued()
+        {
+            foreach (Object obj in Engine.destroy_queue.ToList()) Engine.DestroyNow(obj);
+            Engine.destroy_queue.Clear();
         }
 
         private static void ClearInput()
