@@ -37,22 +37,15 @@ public sealed class Game : IDisposable
     }
 
     /// <summary>Starts the program again on the same save folder.</summary>
-    public string Restart()
-    {
-        int from = output.GetStringBuilder().Length;
-        Program.Start(Save, Seed);
-        return output.ToString().Substring(from);
-    }
+    public string Restart() => Call(() => Program.Start(Save, Seed));
 
-    public string Do(params string[] lines)
+    public string Do(params string[] lines) => Call(() =>
     {
-        int from = output.GetStringBuilder().Length;
         foreach (string line in lines)
         {
             Program.Command(line);
         }
-        return output.ToString().Substring(from);
-    }
+    });
 
     /// <summary>Calls the game's code directly; gives what it printed.</summary>
     public string Call(Action action)

@@ -87,8 +87,7 @@ namespace UnityEngine
             return c;
         }
 
-        public T GetComponent<T>() where T : Component =>
-            (T)components.FirstOrDefault(c => c is T && !c.destroyed) ?? AddComponent<T>();
+        public T GetComponent<T>() where T : Component => FindComponent<T>() ?? AddComponent<T>();
 
         internal T FindComponent<T>() where T : Component => (T)components.FirstOrDefault(c => c is T && !c.destroyed);
 
