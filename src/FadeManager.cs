@@ -23,6 +23,10 @@ public class FadeManager : SingletonMonoBehaviour<FadeManager>
 		DontDestroyOnLoad(this.gameObject);
 		GameObject fade = new GameObject("ImageFade");
 		fade.transform.SetParent(this.transform, false);
+		///画面全体を覆い、各シーンのCanvasより手前に描く
+		Canvas canvas = fade.AddComponent<Canvas>();
+		canvas.renderMode = RenderMode.ScreenSpaceOverlay;
+		canvas.sortingOrder = 100;
 		image_fade = fade.AddComponent<Image>();
 		fade.SetActive(false);
 	}

@@ -22,6 +22,15 @@ namespace UnityEngine
 
     public class Collider2D : Behaviour { }
 
+    public enum RenderMode { ScreenSpaceOverlay }
+
+    /// <summary>Keeps how it would be drawn; the stand-in draws nothing.</summary>
+    public class Canvas : Behaviour
+    {
+        public RenderMode renderMode;
+        public int sortingOrder;
+    }
+
     public class AudioSource : Behaviour
     {
         public AudioClip clip;
