@@ -105,7 +105,16 @@ public static class Program
                 {
                     throw new ArgumentException(words[1]);
                 }
-                method.Invoke(Runner.Gui, method.GetParameters().Length == 0 ? null : new object[] { int.Parse(words[2]) });
+                object[] value = method.GetParameters().Length == 0 ? null : new object[] { int.Parse(words[2]) };
+                try
+                {
+                    method.Invoke(Runner.Gui, value);
+                }
+                catch (TargetInvocationException e)
+                {
+                    // As in Unity, an exception in a button's handler is logged and the game goes on.
+                    Debug.LogError(e.InnerException);
+                }
                 Runner.Frame();
                 break;
             case "touch":

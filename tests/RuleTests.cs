@@ -153,6 +153,8 @@ public class RuleTests
         Assert.Equal((0f, 1f, 0f), (SoundManager.Instance.volume.BGM, SoundManager.Instance.volume.SE, SoundManager.Instance.volume.Voice));
         Assert.Contains("play se_get", game.Call(() => SoundManager.Instance.PlaySE(3)));
         Assert.DoesNotContain("play", game.Call(() => SoundManager.Instance.PlayVoice(7)));
+        Save.setData("BGM", 1);
+        Assert.Equal("play bgm_title" + Environment.NewLine, game.Call(() => SoundManager.Instance.Init()));
         SoundManager.Instance.Init(true);
         Assert.Equal(0f, SoundManager.Instance.volume.SE);
     }
@@ -194,5 +196,8 @@ public class RuleTests
         Assert.Null(Runner.Active("ButtonNext"));
         Assert.Null(Runner.Active("ImageStar"));
         Assert.DoesNotContain("play", game.Do("touch 2", "wait 0.5"));
+        // Past the last entry the handler fails, as its hidden button is pressed; the game goes on.
+        game.Do("click OnNext");
+        Assert.Contains("scene title", game.Do("click OnClose", "wait 1", "click OnTitle", "wait 1"));
     }
 }

@@ -35,12 +35,26 @@ namespace UnityEngine
     {
         public AudioClip clip;
         public bool loop;
-        public bool mute;
-        public float volume = 1f;
+        private bool muted;
+        private float level = 1f;
         private bool playing;
 
         /// <summary>A blank clip ends as soon as it starts, unless it loops.</summary>
         public bool isPlaying => playing;
+
+        /// <summary>A playing source that comes to be heard prints "play CLIP", as Play does.</summary>
+        public bool mute { get => muted; set => Change(() => muted = value); }
+
+        public float volume { get => level; set => Change(() => level = value); }
+
+        private bool Heard => playing && level > 0f && !muted;
+
+        private void Change(Action set)
+        {
+            bool was_heard = Heard;
+            set();
+            if (!was_heard && Heard) Console.WriteLine("play " + clip.name);
+        }
 
         public void Play()
         {
