@@ -185,6 +185,19 @@ public class RuleTests
     }
 
     [Fact]
+    public void TheBoardKnowsThisPlayerAcrossRunsWhateverTheNames()
+    {
+        using Game game = new Game(board: "名無し\t9999\n");
+        game.StartPlay();
+        game.PlayOut("x\ty");
+        Assert.Equal("(NEW→2位)", game.TextOf("TextRank"));
+        game.Restart();
+        Assert.Contains("2位 x\ty 0", game.Do("wait 1", "click OnRanking"));
+        game.Do("wait 0.3", "click OnOption", "wait 1", "type InputFieldName Carol", "click OnName", "wait 0.3");
+        Assert.EndsWith("ranking:\n1位 名無し 9999\n2位 Carol 0\n".ReplaceLineEndings(), game.Do("click OnRanking"));
+    }
+
+    [Fact]
     public void CollectionPagingStopsAtTheEnds()
     {
         using Game game = new Game();
