@@ -126,7 +126,7 @@ public class ResultGUI : MonoBehaviour {
 
 			break;
 		case AdfurikunMovieRewardUtility.ADF_MovieStatus.FAILED:
-
+			image_movie_prev.SetActive( false );
 			break;
 		case AdfurikunMovieRewardUtility.ADF_MovieStatus.FINISH:
 
@@ -170,7 +170,7 @@ public class ResultGUI : MonoBehaviour {
 
 			break;
 		case AdfurikunMovieRewardUtility.ADF_MovieStatus.NOFILL:
-
+			image_movie_prev.SetActive( false );
 			break;
 		default :
 			return;
@@ -640,9 +640,8 @@ public class ResultGUI : MonoBehaviour {
 			}
 		}
 
-		// The Z key fires OnPresent directly, so the 3.5 s lockout is the only guard against
-		// repeats.
-		if( Input.GetKey( KeyCode.Z ) ) {
+		// The Z key fires OnPresent while the present button is shown, as a tap on it would.
+		if( Input.GetKey( KeyCode.Z ) && button_present.activeSelf ) {
 			OnPresent();
 		}
 	}

@@ -1,4 +1,5 @@
 using System;
+using System.Collections;
 using System.IO;
 using System.Linq;
 using UnityEngine;
@@ -149,6 +150,10 @@ public class JobTests
         Assert.Equal("5%", game.TextOf("ButtonPresent/Text"));
         Assert.Contains("share:", game.Do("click OnTwitterPlus", "wait 1"));
         Assert.Equal("45%", game.TextOf("ButtonPresent/Text"));
+        AdfuriManager.Instance.setMovieRewardSrcObject(null);
+        game.Do("click OnMovie", "wait 1.5");
+        Runner.Gui.gameObject.SendMessage("MovieRewardCallback", new ArrayList { (int)AdfurikunMovieRewardUtility.ADF_MovieStatus.FAILED, "", "" });
+        Assert.Null(Runner.Active("ImageMoviePrev"));
         AdfuriManager.Instance.setMovieRewardSrcObject(Runner.Gui.gameObject);
         Assert.Contains("ad: rewarded movie", game.Do("click OnMovie", "wait 1.5"));
         Assert.Equal("100%", game.TextOf("ButtonPresent/Text"));
