@@ -530,10 +530,10 @@ public class CommonManager : SingletonMonoBehaviour<CommonManager>
     /// <param name="delay">Delay.</param>
     public void MoveRightToLeft(GameObject obj, float time, float delay = 0.0f)
     {
-		// The first move enters over time / 3.5. The second is delayed to two thirds of time and
-		// leaves to x = -1200 in the last third.
-		CommonManager.Instance.MoveToX (obj, 0.0f, time / 3.5f, 0.0f);
-		CommonManager.Instance.MoveToX (obj, -1200.0f, time / 3.0f, time * 2.0f / 3.0f);
+		// After delay, the first move enters over time / 3.5. The second waits two thirds of time
+		// more and leaves to x = -1200 in the last third.
+		CommonManager.Instance.MoveToX (obj, 0.0f, time / 3.5f, delay);
+		CommonManager.Instance.MoveToX (obj, -1200.0f, time / 3.0f, delay + time * 2.0f / 3.0f);
     }
     public void ScaleTo(GameObject obj, float to_scale, float time, float delay = 0.0f)
     {

@@ -698,7 +698,7 @@ public class PlayGUI : MonoBehaviour
         // exp bar.
         if ((int)pre_level < (int)new_level)
         {
-            text_level.text = "Lv." + new_level.ToString();
+            text_level.text = "Lv." + ((int)new_level).ToString();
             level = (int)new_level;
 
             SingletonMonoBehaviour<SoundManager>.Instance.PlaySE(3);

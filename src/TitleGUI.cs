@@ -557,8 +557,8 @@ public class TitleGUI : MonoBehaviour
 		image_alpha = GameObject.Find("ImageAlpha");
 		button_present = GameObject.Find("ButtonPresent");
 		int today = int.Parse(DateTime.Now.ToString("yyyyMMdd"));
-		// If PLAYDATE is before today, the present is offered. Otherwise the start button pulses
-		// and the present is hidden.
+		// If PLAYDATE is before today, the present is offered. Otherwise the present is hidden,
+		// and TitleMove has the start button pulse once it has scaled in.
 		if (DataBaseManager.Instance.getData("PLAYDATE") < today)
 		{
 			iTween.MoveFrom(button_present, iTween.Hash("y", 1200, "islocal", true, "time", 1.0f, "delay", 1.0f, "EaseType", iTween.EaseType.easeOutBounce));
@@ -566,7 +566,6 @@ public class TitleGUI : MonoBehaviour
 		}
 		else
 		{
-			CommonManager.Instance.ScaleLoop(button_start, 1.05f);
 			button_present.SetActive(false);
 		}
 		image_present = GameObject.Find("ImagePresent");
