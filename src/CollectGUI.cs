@@ -38,7 +38,7 @@ public class CollectGUI : MonoBehaviour
     {
         //トータルレベル用
         text_comp = GameObject.Find("TextComp").GetComponent<Text>();
-        text_comp.text = SingletonMonoBehaviour<DataBaseManager>.Instance.getCharaCount().ToString() + "/" + 100.ToString();
+        text_comp.text = DataBaseManager.Instance.getCharaCount().ToString() + "/" + 100.ToString();
         content = GameObject.Find("Content");
         charactor_prefab = Resources.Load("Prefab/Charactor") as GameObject;
         button_title = GameObject.Find("ButtonTitle");
@@ -53,7 +53,7 @@ public class CollectGUI : MonoBehaviour
         image_chara = GameObject.Find("ImageCharaWindow");
         image_star = GameObject.Find("ImageStar");
         // The window's character image is set to rotate continuously.
-        SingletonMonoBehaviour<CommonManager>.Instance.RotateLoop(image_chara, false);
+        CommonManager.Instance.RotateLoop(image_chara, false);
         transform_bar = GameObject.Find("ImageBar").GetComponent<RectTransform>();
         text_no = GameObject.Find("TextNo").GetComponent<Text>();
         text_name = GameObject.Find("TextName").GetComponent<Text>();
@@ -63,7 +63,7 @@ public class CollectGUI : MonoBehaviour
         button_select = GameObject.Find("ButtonSelect");
 
         chara_window.SetActive(false);
-        database_no = SingletonMonoBehaviour<DataBaseManager>.Instance.getData("NO");
+        database_no = DataBaseManager.Instance.getData("NO");
         no_list.Clear();
         //リストを生成
         for (int i = 0; i < 101; i++)
@@ -81,9 +81,9 @@ public class CollectGUI : MonoBehaviour
             }
             else
             {
-                obj_charactor.transform.FindChild("ImageChara").GetComponent<Image>().sprite = SingletonMonoBehaviour<CommonManager>.Instance.GetSprite(i);
+                obj_charactor.transform.FindChild("ImageChara").GetComponent<Image>().sprite = CommonManager.Instance.GetSprite(i);
                 obj_charactor.transform.FindChild("TextNo").GetComponent<Text>().text = "No." + i.ToString();
-                level = (int)SingletonMonoBehaviour<DataBaseManager>.Instance.getCharaLevel(i);
+                level = (int)DataBaseManager.Instance.getCharaLevel(i);
                 // A negative level means the character is not owned; only owned numbers go into
                 // no_list, so paging skips unowned ones.
                 if (level >= 0)
@@ -124,12 +124,12 @@ public class CollectGUI : MonoBehaviour
     {
         // Returns early while the shared button guard is still blocking input, so repeated presses
         // do nothing.
-        if (SingletonMonoBehaviour<CommonManager>.Instance.IsButton(0.3f))
+        if (CommonManager.Instance.IsButton(0.3f))
         {
             return;
         }
-        SingletonMonoBehaviour<SoundManager>.Instance.PlaySE(6);
-        SingletonMonoBehaviour<CommonManager>.Instance.ScaleButton(button_title, 0.2f);
+        SoundManager.Instance.PlaySE(6);
+        CommonManager.Instance.ScaleButton(button_title, 0.2f);
         StartCoroutine(Title());
     }
 
@@ -138,12 +138,12 @@ public class CollectGUI : MonoBehaviour
         // Waits out the 0.2 s button scale before fading to the title scene.
         yield return new WaitForSeconds(0.3f);
         //タイトル画面へ
-        SingletonMonoBehaviour<FadeManager>.Instance.LoadLevel("title", 0.2f);
+        FadeManager.Instance.LoadLevel("title", 0.2f);
     }
 
     public void OnTwitter()
     {
-        if (SingletonMonoBehaviour<CommonManager>.Instance.IsButton(0.2f))
+        if (CommonManager.Instance.IsButton(0.2f))
         {
             return;
         }
@@ -151,29 +151,29 @@ public class CollectGUI : MonoBehaviour
         if (is_open)
         {
             //キャラクター解放ウィンドウを開いている場合
-            SingletonMonoBehaviour<CommonManager>.Instance.Twitter(select_no);
+            CommonManager.Instance.Twitter(select_no);
         }
         else
         {
             //キャラクター未解放ウィンドウを開いている場合
-            SingletonMonoBehaviour<CommonManager>.Instance.Twitter(-2);
+            CommonManager.Instance.Twitter(-2);
         }
     }
 
     public void OnClose()
     {
-        if (SingletonMonoBehaviour<CommonManager>.Instance.IsButton(0.2f))
+        if (CommonManager.Instance.IsButton(0.2f))
         {
             return;
         }
-        SingletonMonoBehaviour<SoundManager>.Instance.PlaySE(6);
-        SingletonMonoBehaviour<CommonManager>.Instance.ScaleDown(chara_window, 0.1f, 0);
+        SoundManager.Instance.PlaySE(6);
+        CommonManager.Instance.ScaleDown(chara_window, 0.1f, 0);
         is_open = false;
     }
 
     public void OnSelect()
     {
-        if (SingletonMonoBehaviour<CommonManager>.Instance.IsButton(0.2f))
+        if (CommonManager.Instance.IsButton(0.2f))
         {
             return;
         }
@@ -183,8 +183,8 @@ public class CollectGUI : MonoBehaviour
         {
             return;
         }
-        SingletonMonoBehaviour<CommonManager>.Instance.ScaleButton(button_select, 0.2f);
-        SingletonMonoBehaviour<CommonManager>.Instance.Jump(image_chara);
+        CommonManager.Instance.ScaleButton(button_select, 0.2f);
+        CommonManager.Instance.Jump(image_chara);
         // The old marker is cleared before the new one is set, which also covers choosing random
         // (entry "0").
         GameObject.Find(database_no.ToString()).transform.FindChild("ImageSelect").gameObject.SetActive(false);
@@ -194,11 +194,11 @@ public class CollectGUI : MonoBehaviour
         if (select_no != 0)
         {
             WindowLoad();
-            SingletonMonoBehaviour<CommonManager>.Instance.GetPrefab("Prefab/effect_select", Vector2.zero, 2);
+            CommonManager.Instance.GetPrefab("Prefab/effect_select", Vector2.zero, 2);
         }
-        SingletonMonoBehaviour<SoundManager>.Instance.PlaySE(3);
+        SoundManager.Instance.PlaySE(3);
         // The choice is saved only after the on-screen markers are updated.
-        SingletonMonoBehaviour<DataBaseManager>.Instance.setData("NO", database_no);
+        DataBaseManager.Instance.setData("NO", database_no);
     }
 
     /// <summary>
@@ -231,12 +231,12 @@ public class CollectGUI : MonoBehaviour
 
     public void OnNext()
     {
-        if (SingletonMonoBehaviour<CommonManager>.Instance.IsButton())
+        if (CommonManager.Instance.IsButton())
         {
             return;
         }
-        SingletonMonoBehaviour<SoundManager>.Instance.PlaySE(11);
-        SingletonMonoBehaviour<CommonManager>.Instance.ScaleButton(button_next, 0.2f);
+        SoundManager.Instance.PlaySE(11);
+        CommonManager.Instance.ScaleButton(button_next, 0.2f);
         // No bounds check on i + 1: this relies on the next button being hidden while the last
         // owned character is shown.
         for (int i = 0; i < no_list.Count; i++)
@@ -252,12 +252,12 @@ public class CollectGUI : MonoBehaviour
 
     public void OnPrev()
     {
-        if (SingletonMonoBehaviour<CommonManager>.Instance.IsButton())
+        if (CommonManager.Instance.IsButton())
         {
             return;
         }
-        SingletonMonoBehaviour<CommonManager>.Instance.ScaleButton(button_prev, 0.2f);
-        SingletonMonoBehaviour<SoundManager>.Instance.PlaySE(11);
+        CommonManager.Instance.ScaleButton(button_prev, 0.2f);
+        SoundManager.Instance.PlaySE(11);
         // Stops at i > 0 so i - 1 stays in range; at the first entry select_no is left unchanged.
         for (int i = no_list.Count - 1; i > 0; i--)
         {
@@ -279,15 +279,15 @@ public class CollectGUI : MonoBehaviour
     {
         if (type == 0)
         {
-            SingletonMonoBehaviour<CommonManager>.Instance.MoveToX(image_flame, -1200, 0.1f, 0);
+            CommonManager.Instance.MoveToX(image_flame, -1200, 0.1f, 0);
             yield return new WaitForSeconds(0.1f);
-            SingletonMonoBehaviour<CommonManager>.Instance.MoveFromToX(image_flame, 1200, 0, 0.1f, 0);
+            CommonManager.Instance.MoveFromToX(image_flame, 1200, 0, 0.1f, 0);
         }
         else
         {
-            SingletonMonoBehaviour<CommonManager>.Instance.MoveToX(image_flame, 1200, 0.1f, 0);
+            CommonManager.Instance.MoveToX(image_flame, 1200, 0.1f, 0);
             yield return new WaitForSeconds(0.1f);
-            SingletonMonoBehaviour<CommonManager>.Instance.MoveFromToX(image_flame, -1200, 0, 0.1f, 0);
+            CommonManager.Instance.MoveFromToX(image_flame, -1200, 0, 0.1f, 0);
         }
         WindowLoad();
     }
@@ -295,22 +295,22 @@ public class CollectGUI : MonoBehaviour
     private void WindowLoad()
     {
         text_no.text = "No." + select_no.ToString();
-        float level = SingletonMonoBehaviour<DataBaseManager>.Instance.getCharaLevel(select_no);
+        float level = DataBaseManager.Instance.getCharaLevel(select_no);
         // Level 50 fills the bar completely instead of using the fraction, which would be zero.
         if (level == 50)
         {
-            SingletonMonoBehaviour<CommonManager>.Instance.setBarPercent(transform_bar, 484, 1);
+            CommonManager.Instance.setBarPercent(transform_bar, 484, 1);
             text_level.text = "Lv.MAX";
         }
         else
         {
             // The fractional part of the level drives the bar, so level 12.25 shows "Lv.12" with
             // the bar a quarter full of its 484 width.
-            SingletonMonoBehaviour<CommonManager>.Instance.setBarPercent(transform_bar, 484, level - (int)level);
+            CommonManager.Instance.setBarPercent(transform_bar, 484, level - (int)level);
             text_level.text = "Lv." + ((int)level).ToString();
         }
-        text_name.text = SingletonMonoBehaviour<CommonManager>.Instance.GetName(select_no);
-        image_chara.GetComponent<Image>().sprite = SingletonMonoBehaviour<CommonManager>.Instance.GetSprite(select_no);
+        text_name.text = CommonManager.Instance.GetName(select_no);
+        image_chara.GetComponent<Image>().sprite = CommonManager.Instance.GetSprite(select_no);
         // The star marks the shown character only while it is the one chosen.
         image_star.SetActive(database_no == select_no ? true : false);
         NextEnable();
@@ -336,14 +336,14 @@ public class CollectGUI : MonoBehaviour
                 //タップ座標が離れている
                 return;
             }
-            Collider2D collider = SingletonMonoBehaviour<CommonManager>.Instance.getTouchCollider2D(tapPoint.x, tapPoint.y);
+            Collider2D collider = CommonManager.Instance.getTouchCollider2D(tapPoint.x, tapPoint.y);
             if (collider == null)
             {
                 Debug.Log("null");
             }
             else if (collider.tag == "Player")
             {
-                if (SingletonMonoBehaviour<CommonManager>.Instance.IsButton())
+                if (CommonManager.Instance.IsButton())
                 {
                     return;
                 }
@@ -353,7 +353,7 @@ public class CollectGUI : MonoBehaviour
                 if (!is_open)
                 {
                     //キャラ詳細画面を開いていない時
-                    if (collider.name == "0" || SingletonMonoBehaviour<DataBaseManager>.Instance.getCharaLevel(a) >= 0)
+                    if (collider.name == "0" || DataBaseManager.Instance.getCharaLevel(a) >= 0)
                     {
                         select_no = a;
                         // Tapping random chooses it at once instead of opening the window.
@@ -364,14 +364,14 @@ public class CollectGUI : MonoBehaviour
                         }
                         else
                         {
-                            SingletonMonoBehaviour<SoundManager>.Instance.PlaySE(7);
+                            SoundManager.Instance.PlaySE(7);
                             // The window must be active and filled before it scales up from 0.
                             chara_window.SetActive(true);
                             WindowLoad();
                             // is_open is set here and cleared in OnClose.
                             is_open = true;
-                            SingletonMonoBehaviour<CommonManager>.Instance.ScaleFromTo(chara_window, 0, 1, 0.4f, 0);
-                            SingletonMonoBehaviour<CommonManager>.Instance.Jump(collider.transform.FindChild("ImageChara").gameObject);
+                            CommonManager.Instance.ScaleFromTo(chara_window, 0, 1, 0.4f, 0);
+                            CommonManager.Instance.Jump(collider.transform.FindChild("ImageChara").gameObject);
                         }
                     }
                 }

@@ -45,7 +45,7 @@ public class CommonManager : SingletonMonoBehaviour<CommonManager>
 		// before it removes itself.
 		Init ();
         ///おなじゲームオブジェクトがあったら削除
-        if (this != SingletonMonoBehaviour<CommonManager>.Instance)
+        if (this != CommonManager.Instance)
         {
             // Only this component is destroyed, not its GameObject.
             GameObject.Destroy(this);

@@ -10,7 +10,7 @@ public class DataBaseManager : SingletonMonoBehaviour<DataBaseManager>
 	{
 		Debug.Log ("databasemanger_awake");
         ///おなじゲームオブジェクトがあったら削除
-        if (this != SingletonMonoBehaviour<DataBaseManager>.Instance)
+        if (this != DataBaseManager.Instance)
         {
             GameObject.Destroy(this);
             return;

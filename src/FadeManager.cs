@@ -14,7 +14,7 @@ public class FadeManager : SingletonMonoBehaviour<FadeManager>
 	void Awake()
 	{
 		///おなじゲームオブジェクトがあったら削除
-		if (this != SingletonMonoBehaviour<FadeManager>.Instance)
+		if (this != FadeManager.Instance)
 		{
 			GameObject.Destroy(this);
 			return;

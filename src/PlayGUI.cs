@@ -76,28 +76,28 @@ public class PlayGUI : MonoBehaviour
     public void OnPlay()
     {
         // IsButton blocks repeated presses within the given seconds.
-        if (SingletonMonoBehaviour<CommonManager>.Instance.IsButton(0.2f))
+        if (CommonManager.Instance.IsButton(0.2f))
         {
             return;
         }
-        SingletonMonoBehaviour<SoundManager>.Instance.PlaySE(7);
+        SoundManager.Instance.PlaySE(7);
 
-        SingletonMonoBehaviour<FadeManager>.Instance.LoadLevel("play", 0.2f);
+        FadeManager.Instance.LoadLevel("play", 0.2f);
     }
 
     public void OnTitle()
     {
-        if (SingletonMonoBehaviour<CommonManager>.Instance.IsButton(0.2f))
+        if (CommonManager.Instance.IsButton(0.2f))
         {
             return;
         }
-        SingletonMonoBehaviour<SoundManager>.Instance.PlaySE(6);
-        SingletonMonoBehaviour<FadeManager>.Instance.LoadLevel("title", 0.2f);
+        SoundManager.Instance.PlaySE(6);
+        FadeManager.Instance.LoadLevel("title", 0.2f);
     }
 
     public void OnStop()
     {
-        if (SingletonMonoBehaviour<CommonManager>.Instance.IsButton(0.5f))
+        if (CommonManager.Instance.IsButton(0.5f))
         {
             return;
         }
@@ -123,14 +123,14 @@ public class PlayGUI : MonoBehaviour
             }
             game_type = eGameType.TYPE_STOP;
             button_stop.GetComponent<Image>().sprite = Resources.Load<Sprite>("Image/Buttons_Next");
-            SingletonMonoBehaviour<SoundManager>.Instance.PlaySE(6);
-            SingletonMonoBehaviour<SoundManager>.Instance.PlayVoice(8);
+            SoundManager.Instance.PlaySE(6);
+            SoundManager.Instance.PlayVoice(8);
         }
         else if (game_type == eGameType.TYPE_STOP)
         {
             game_type = eGameType.TYPE_PLAY;
             button_stop.GetComponent<Image>().sprite = Resources.Load<Sprite>("Image/Buttons_Pause");
-            SingletonMonoBehaviour<SoundManager>.Instance.PlaySE(7);
+            SoundManager.Instance.PlaySE(7);
             for (int i = 0; i < MAX_CHARA_COUNT; ++i)
             {
                 if (chara_list[i].getType() != 0)
@@ -143,12 +143,12 @@ public class PlayGUI : MonoBehaviour
 
     public void OnNameOk()
     {
-        if (SingletonMonoBehaviour<CommonManager>.Instance.IsButton(0))
+        if (CommonManager.Instance.IsButton(0))
         {
             return;
         }
-        SingletonMonoBehaviour<SoundManager>.Instance.PlaySE(7);
-        SingletonMonoBehaviour<CommonManager>.Instance.InputOk();
+        SoundManager.Instance.PlaySE(7);
+        CommonManager.Instance.InputOk();
     }
 
     void Start()
@@ -158,10 +158,10 @@ public class PlayGUI : MonoBehaviour
 
     public void Init()
     {
-        SingletonMonoBehaviour<AdfuriManager>.Instance.HideBannerAd();
-        SingletonMonoBehaviour<AdmobManager>.Instance.HideBannerAd();
+        AdfuriManager.Instance.HideBannerAd();
+        AdmobManager.Instance.HideBannerAd();
 
-        SingletonMonoBehaviour<SoundManager>.Instance.StopBGM();
+        SoundManager.Instance.StopBGM();
         game_type = eGameType.TYPE_READY;
         count = START_COUNT;
         score = 0;
@@ -171,10 +171,10 @@ public class PlayGUI : MonoBehaviour
         chara = null;
 
         button_title = GameObject.Find("ButtonTitle");
-        SingletonMonoBehaviour<CommonManager>.Instance.MoveFromX(button_title, -1000, 0.3f, 1.5f);
+        CommonManager.Instance.MoveFromX(button_title, -1000, 0.3f, 1.5f);
         
         button_retry = GameObject.Find("ButtonRetry");
-        SingletonMonoBehaviour<CommonManager>.Instance.MoveFromX(button_retry, 1000, 0.3f, 1.5f);
+        CommonManager.Instance.MoveFromX(button_retry, 1000, 0.3f, 1.5f);
 
         button_stop = GameObject.Find("ButtonStop");
         canvas = GameObject.Find("Canvas");
@@ -223,34 +223,34 @@ public class PlayGUI : MonoBehaviour
         text_end = GameObject.Find("TextEnd").GetComponent<Text>();
         text_end.text = START_COUNT.ToString();
 
-        int no = SingletonMonoBehaviour<DataBaseManager>.Instance.getData("NO");
+        int no = DataBaseManager.Instance.getData("NO");
         if (no == 0)
         {
-            no = SingletonMonoBehaviour<DataBaseManager>.Instance.getCharaRandom(0);
+            no = DataBaseManager.Instance.getCharaRandom(0);
         }
-        SingletonMonoBehaviour<CommonManager>.Instance.setCharaNo(no);
+        CommonManager.Instance.setCharaNo(no);
 
         image_present = GameObject.Find("ImagePresent");
 
         image_player_parent = GameObject.Find("ImagePlayerParent");
-        SingletonMonoBehaviour<CommonManager>.Instance.SetX(image_player_parent, -400);
+        CommonManager.Instance.SetX(image_player_parent, -400);
         image_player = GameObject.Find("ImagePlayer");
-        image_player.GetComponent<Image>().sprite = SingletonMonoBehaviour<CommonManager>.Instance.GetSprite(SingletonMonoBehaviour<CommonManager>.Instance.getCharaNo());
-        SingletonMonoBehaviour<CommonManager>.Instance.RotateLoop(image_player, false);
+        image_player.GetComponent<Image>().sprite = CommonManager.Instance.GetSprite(CommonManager.Instance.getCharaNo());
+        CommonManager.Instance.RotateLoop(image_player, false);
 
         transform_exp = GameObject.Find("ImageExpBar").GetComponent<RectTransform>() as RectTransform;
-        exp = SingletonMonoBehaviour<DataBaseManager>.Instance.getCharaExp(SingletonMonoBehaviour<CommonManager>.Instance.getCharaNo());
-        float level_f = SingletonMonoBehaviour<CommonManager>.Instance.getLevel(exp);
+        exp = DataBaseManager.Instance.getCharaExp(CommonManager.Instance.getCharaNo());
+        float level_f = CommonManager.Instance.getLevel(exp);
         level = (int)level_f;
         text_level = GameObject.Find("TextLevel").GetComponent<Text>() as Text;
         if (level >=50)
         {
-            SingletonMonoBehaviour<CommonManager>.Instance.setBarPercent(transform_exp, 190, 1);
+            CommonManager.Instance.setBarPercent(transform_exp, 190, 1);
             text_level.text = "Lv.MAX";
         }
         else
         {
-            SingletonMonoBehaviour<CommonManager>.Instance.setBarPercent(transform_exp, 190, level_f - level);
+            CommonManager.Instance.setBarPercent(transform_exp, 190, level_f - level);
             text_level.text ="Lv."+ level.ToString();
         }
 
@@ -260,9 +260,9 @@ public class PlayGUI : MonoBehaviour
         image_cutin = GameObject.Find("ImageCutin");
         (image_cutin.transform.FindChild("Image")).GetComponent<Image>().sprite = image_player.GetComponent<Image>().sprite;
 
-        SingletonMonoBehaviour<CommonManager>.Instance.CharaReset();
+        CommonManager.Instance.CharaReset();
         StartCoroutine(ReadyFirst());
-        SingletonMonoBehaviour<TextManager>.Instance.Init();
+        TextManager.Instance.Init();
     }
 
     public void UpdateAlpha(float val)
@@ -282,41 +282,41 @@ public class PlayGUI : MonoBehaviour
 
     IEnumerator SetReady()
     {
-        SingletonMonoBehaviour<CommonManager>.Instance.Shake(Camera.main.gameObject, 0.1f, 0.2f);
+        CommonManager.Instance.Shake(Camera.main.gameObject, 0.1f, 0.2f);
 
         text_last_no.gameObject.SetActive(true);
         text_last_no.color = new Color(1, 1, 1, 1);
 
         text_last_no.text = count_max.ToString();
         iTween.ValueTo(gameObject, iTween.Hash("from", 0.5f, "to", 0f, "time", 0.2f, "delay", 0.2f, "onUpdate", "UpdateAlpha"));
-        SingletonMonoBehaviour<CommonManager>.Instance.ScaleFromTo(text_last_no.gameObject, 2, 2.7f, 0.4f, 0);
-        SingletonMonoBehaviour<CommonManager>.Instance.GetPrefab("Prefab/effect_last_no", text_last_no.transform.position, 5);
+        CommonManager.Instance.ScaleFromTo(text_last_no.gameObject, 2, 2.7f, 0.4f, 0);
+        CommonManager.Instance.GetPrefab("Prefab/effect_last_no", text_last_no.transform.position, 5);
 
         //ImagePlayer 
         iTween.Stop(image_player);
-        SingletonMonoBehaviour<CommonManager>.Instance.MoveFromToX(image_player_parent, -400, 0, 0.2f, 0);
+        CommonManager.Instance.MoveFromToX(image_player_parent, -400, 0, 0.2f, 0);
 
         //ImageStart
-        SingletonMonoBehaviour<CommonManager>.Instance.ScaleButton(image_start, 0.2f);
+        CommonManager.Instance.ScaleButton(image_start, 0.2f);
         text_start.text = (START_COUNT).ToString();
-        SingletonMonoBehaviour<CommonManager>.Instance.GetPrefab("Prefab/effect_app", new Vector2(image_start.transform.position.x, image_start.transform.position.y - 0.8f), 2f);
+        CommonManager.Instance.GetPrefab("Prefab/effect_app", new Vector2(image_start.transform.position.x, image_start.transform.position.y - 0.8f), 2f);
 
         //playerジャンプ
         if (count_max != START_COUNT)
         {
-            SingletonMonoBehaviour<CommonManager>.Instance.Jump(image_player);
+            CommonManager.Instance.Jump(image_player);
         }
 
         //ImageEnd
-        SingletonMonoBehaviour<CommonManager>.Instance.ScaleButton(image_end, 0.2f);
+        CommonManager.Instance.ScaleButton(image_end, 0.2f);
         image_end2.transform.localScale = Vector2.one;
-        SingletonMonoBehaviour<CommonManager>.Instance.ScaleTo(image_end2.gameObject, 1.5f, 0.3f, 0);
+        CommonManager.Instance.ScaleTo(image_end2.gameObject, 1.5f, 0.3f, 0);
         iTween.ValueTo(gameObject, iTween.Hash("from", 1f, "to", 0f, "time", 0.3f, "onUpdate", "UpdateImageEnd2"));
 
         text_end.text = count_max.ToString();
         yield return null;
-        SingletonMonoBehaviour<CommonManager>.Instance.RotateLoop(image_player, false);
-        SingletonMonoBehaviour<SoundManager>.Instance.PlaySE(8);
+        CommonManager.Instance.RotateLoop(image_player, false);
+        SoundManager.Instance.PlaySE(8);
         count = START_COUNT;
         miss_time = 0;
         for (int i = 0; i < 5; ++i)
@@ -346,10 +346,10 @@ public class PlayGUI : MonoBehaviour
         // The first tap of the game is worth the full limit.
         score_time = score_limit_time;
 
-        SingletonMonoBehaviour<SoundManager>.Instance.PlayBGM(0);
+        SoundManager.Instance.PlayBGM(0);
         button_title.SetActive(true);
         button_retry.SetActive(true);
-        SingletonMonoBehaviour<SoundManager>.Instance.PlayVoice(13);
+        SoundManager.Instance.PlayVoice(13);
     }
 
     void NextCount()
@@ -369,7 +369,7 @@ public class PlayGUI : MonoBehaviour
         // The second argument grows with present. It is 5 at 0% and (int)(29.4 + 5) = 34 at 50%,
         // so the bonus tile chance changes as present rises. is_present keeps only one bonus tile
         // on the board at a time.
-        if (!is_present && SingletonMonoBehaviour<CommonManager>.Instance.GetRandom(1, (int)(present / 1.7f + 5f)))
+        if (!is_present && CommonManager.Instance.GetRandom(1, (int)(present / 1.7f + 5f)))
         {
             is_present = true;
             setRandomChara(-1);
@@ -377,7 +377,7 @@ public class PlayGUI : MonoBehaviour
         // The argument runs from MIN_SCORE * 2 = 20 at chara count 0 down to 10 at 100. For
         // example, 50 gives 10 + 50 * 10 / 100 = 15. The draw still needs a count above zero to
         // spawn a chara tile.
-        if (!is_chara && SingletonMonoBehaviour<CommonManager>.Instance.GetRandom(1, (int)(MIN_SCORE + (100 - SingletonMonoBehaviour<CommonManager>.Instance.getCharaCount()) * MIN_SCORE / 100)) && SingletonMonoBehaviour<CommonManager>.Instance.getCharaCount() > 0)
+        if (!is_chara && CommonManager.Instance.GetRandom(1, (int)(MIN_SCORE + (100 - CommonManager.Instance.getCharaCount()) * MIN_SCORE / 100)) && CommonManager.Instance.getCharaCount() > 0)
         {
             is_chara = true;
             setRandomChara(-2);
@@ -430,32 +430,32 @@ public class PlayGUI : MonoBehaviour
             {
                 word = "<size=50>Perfect!</size>\n";
                 color = new Color(0.9f, 0.6f, 0.2f);
-                SingletonMonoBehaviour<SoundManager>.Instance.PlaySE(23);
+                SoundManager.Instance.PlaySE(23);
             }
             else if (score_limit_time * 0.9f < val)
             {
                 word = "<size=50>Excellent!</size>\n";
                 color = new Color(0.4f, 0.7f, 0.8f);
-                SingletonMonoBehaviour<SoundManager>.Instance.PlaySE(22);
+                SoundManager.Instance.PlaySE(22);
             }
             else if (score_limit_time * 0.8f < val)
             {
                 word = "<size=50>Great!</size>\n";
                 color = new Color(0.7f, 0.5f, 0.7f);
-                SingletonMonoBehaviour<SoundManager>.Instance.PlaySE(21);
+                SoundManager.Instance.PlaySE(21);
             }
             else if (score_limit_time * 0.6f < val)
             {
                 word = "<size=50>Good</size>\n";
                 color = new Color(0.2f, 0.7f, 0.2f);
-                SingletonMonoBehaviour<SoundManager>.Instance.PlaySE(20);
+                SoundManager.Instance.PlaySE(20);
             }
             else
             {
-                SingletonMonoBehaviour<SoundManager>.Instance.PlaySE(19);
+                SoundManager.Instance.PlaySE(19);
             }
 
-            SingletonMonoBehaviour<TextManager>.Instance.setText(new Vector2(score_x, score_y), word +val.ToString("0"), 80, color, true, TextManager.eTextType.TYPE_UP);
+            TextManager.Instance.setText(new Vector2(score_x, score_y), word +val.ToString("0"), 80, color, true, TextManager.eTextType.TYPE_UP);
             StartCoroutine(ScoreCoroutine(val, type));
         }
         else if (type >= 1)//ボーナス
@@ -474,12 +474,12 @@ public class PlayGUI : MonoBehaviour
         }
         else
         {
-            SingletonMonoBehaviour<TextManager>.Instance.setText(new Vector2(score_x, score_y), "<size=50>Bonus</size>\n" + "+" + val.ToString("0"), 80, new Color(1,0.5f,0.5f), true, TextManager.eTextType.TYPE_UP2);
+            TextManager.Instance.setText(new Vector2(score_x, score_y), "<size=50>Bonus</size>\n" + "+" + val.ToString("0"), 80, new Color(1,0.5f,0.5f), true, TextManager.eTextType.TYPE_UP2);
             StartCoroutine(ScoreCoroutine(val, type));
-            SingletonMonoBehaviour<SoundManager>.Instance.PlaySE(10);
+            SoundManager.Instance.PlaySE(10);
             if (type == -1)
             {
-                GameObject ins = SingletonMonoBehaviour<CommonManager>.Instance.GetPrefab("Prefab/Recovery Cure", new Vector2(2, 4.5f), 2f);
+                GameObject ins = CommonManager.Instance.GetPrefab("Prefab/Recovery Cure", new Vector2(2, 4.5f), 2f);
                 ins.transform.rotation = Quaternion.Euler(22, -2, 180);
             }
         }
@@ -505,9 +505,9 @@ public class PlayGUI : MonoBehaviour
                 score_x = x + Random.Range(0.5f, 0.7f);
             }
             float score_y = y + Random.Range(0, 0.5f);
-            SingletonMonoBehaviour<TextManager>.Instance.setText(new Vector2(score_x, score_y), "<size=50>Bonus</size>\n" + val.ToString("0"), 80, Color.yellow, false, TextManager.eTextType.TYPE_UP);
-            SingletonMonoBehaviour<SoundManager>.Instance.PlaySE(15);
-            SingletonMonoBehaviour<SoundManager>.Instance.PlaySE(25);
+            TextManager.Instance.setText(new Vector2(score_x, score_y), "<size=50>Bonus</size>\n" + val.ToString("0"), 80, Color.yellow, false, TextManager.eTextType.TYPE_UP);
+            SoundManager.Instance.PlaySE(15);
+            SoundManager.Instance.PlaySE(25);
         }
         // Negative types are added before the 0.7 s wait and the rest after it. A negative bonus
         // given at game over is therefore counted before GameOver reads score 0.1 s later.
@@ -520,8 +520,8 @@ public class PlayGUI : MonoBehaviour
         {
             score += val;
         }
-        SingletonMonoBehaviour<SoundManager>.Instance.PlaySE(1);
-        SingletonMonoBehaviour<CommonManager>.Instance.ScaleFromTo(text_score.gameObject, 0.8f, 1.0f, 0.2f, 0);
+        SoundManager.Instance.PlaySE(1);
+        CommonManager.Instance.ScaleFromTo(text_score.gameObject, 0.8f, 1.0f, 0.2f, 0);
         text_score.text = score.ToString();
     }
 
@@ -535,17 +535,17 @@ public class PlayGUI : MonoBehaviour
                 if (miss_time <= 0)
                 {
                     miss_time = 1;
-                    SingletonMonoBehaviour<CommonManager>.Instance.Shake(Camera.main.gameObject, 0.2f, 0.4f);
+                    CommonManager.Instance.Shake(Camera.main.gameObject, 0.2f, 0.4f);
                     UpdateBar(GAUGE_MISS);
-                    SingletonMonoBehaviour<CommonManager>.Instance.GetPrefab("Prefab/effect_miss", new Vector2(obj.transform.position.x, obj.transform.position.y + 0.5f), 2f);
-                    SingletonMonoBehaviour<SoundManager>.Instance.PlaySE(2);
+                    CommonManager.Instance.GetPrefab("Prefab/effect_miss", new Vector2(obj.transform.position.x, obj.transform.position.y + 0.5f), 2f);
+                    SoundManager.Instance.PlaySE(2);
                 }
                 break;
 
             case -1:
-                SingletonMonoBehaviour<CommonManager>.Instance.GetPrefab("Prefab/effect_ray", new Vector2(obj.transform.position.x, obj.transform.position.y + 0.5f), 2f);
-                SingletonMonoBehaviour<CommonManager>.Instance.GetPrefab("Prefab/effect_chara", new Vector2(obj.transform.position.x, obj.transform.position.y + 0.5f), 2f);
-                SingletonMonoBehaviour<SoundManager>.Instance.PlaySE(13);
+                CommonManager.Instance.GetPrefab("Prefab/effect_ray", new Vector2(obj.transform.position.x, obj.transform.position.y + 0.5f), 2f);
+                CommonManager.Instance.GetPrefab("Prefab/effect_chara", new Vector2(obj.transform.position.x, obj.transform.position.y + 0.5f), 2f);
+                SoundManager.Instance.PlaySE(13);
                 StartCoroutine(MoveOmikuji(obj));
                 UpdateBar(GAUGE_CHARA_HEAL);
                 miss_time = 0;
@@ -559,15 +559,15 @@ public class PlayGUI : MonoBehaviour
 
             case -3: //正解
                 UpdateExp();
-                GameObject chara_ins = SingletonMonoBehaviour<CommonManager>.Instance.GetPrefab("Prefab/effect_chara", new Vector2(obj.transform.position.x, obj.transform.position.y + 0.5f), 2f);
+                GameObject chara_ins = CommonManager.Instance.GetPrefab("Prefab/effect_chara", new Vector2(obj.transform.position.x, obj.transform.position.y + 0.5f), 2f);
                 AddScore((int)score_time, obj.transform.position.x, obj.transform.position.y + 0.5f);
                 setRandomChara(getNextCount());
-                SingletonMonoBehaviour<CommonManager>.Instance.ScaleButton(image_player, 0.1f);
-                SingletonMonoBehaviour<CommonManager>.Instance.MoveToX(image_player_parent, (float)count / (float)(count_max -1) * 900, 0.2f, 0,false);
+                CommonManager.Instance.ScaleButton(image_player, 0.1f);
+                CommonManager.Instance.MoveToX(image_player_parent, (float)count / (float)(count_max -1) * 900, 0.2f, 0,false);
                 text_start.text = (count + 1).ToString();
-                SingletonMonoBehaviour<CommonManager>.Instance.ScaleButton(text_start.gameObject, 0.2f);
+                CommonManager.Instance.ScaleButton(text_start.gameObject, 0.2f);
                 image_start2.transform.localScale = Vector2.one;
-                SingletonMonoBehaviour<CommonManager>.Instance.ScaleTo(image_start2.gameObject, 1.2f, 0.3f, 0);
+                CommonManager.Instance.ScaleTo(image_start2.gameObject, 1.2f, 0.3f, 0);
                 iTween.ValueTo(gameObject, iTween.Hash("from", 1f, "to", 0f, "time", 0.3f, "onUpdate", "UpdateImageStart2"));
 
                 // count equals count_max only on the last number of a round. In that case count is
@@ -598,7 +598,7 @@ public class PlayGUI : MonoBehaviour
 
     void ScoreFx(int no)
     {
-        GameObject no_ins = SingletonMonoBehaviour<CommonManager>.Instance.GetPrefab("Prefab/Recovery Cure", new Vector2(2, 4.5f), 2f);
+        GameObject no_ins = CommonManager.Instance.GetPrefab("Prefab/Recovery Cure", new Vector2(2, 4.5f), 2f);
         switch (no)
         {
             case 1:
@@ -654,38 +654,38 @@ public class PlayGUI : MonoBehaviour
 
     IEnumerator MoveOmikuji(GameObject obj)
     {
-        GameObject ins = SingletonMonoBehaviour<CommonManager>.Instance.GetPrefab("Prefab/Omikuji", obj.transform.localPosition, 1.2f);
+        GameObject ins = CommonManager.Instance.GetPrefab("Prefab/Omikuji", obj.transform.localPosition, 1.2f);
         ins.transform.SetParent(canvas.transform, false);
 
-        SingletonMonoBehaviour<CommonManager>.Instance.Jump(ins);
+        CommonManager.Instance.Jump(ins);
 
         yield return new WaitForSeconds(0.7f);
         iTween.Stop(ins);
 
         present += 5;
         text_present.text = present.ToString() + "%";
-        SingletonMonoBehaviour<CommonManager>.Instance.ScaleFromTo(text_present.gameObject, 0.2f, 1.0f, 0.2f, 0);
+        CommonManager.Instance.ScaleFromTo(text_present.gameObject, 0.2f, 1.0f, 0.2f, 0);
 
         // is_present is not cleared once present reaches 100, so no more bonus tiles spawn after
         // that.
         if (present >= 100)
         {
-            SingletonMonoBehaviour<SoundManager>.Instance.PlaySE(3);
+            SoundManager.Instance.PlaySE(3);
         }
         else
         {
-            SingletonMonoBehaviour<SoundManager>.Instance.PlaySE(12);
+            SoundManager.Instance.PlaySE(12);
             is_present = false;
         }
-        SingletonMonoBehaviour<CommonManager>.Instance.ScaleTo(ins, 0.5f, 0.1f, 0);
-        SingletonMonoBehaviour<CommonManager>.Instance.MoveToXY(ins, -190, 780, 0.1f, 0);
+        CommonManager.Instance.ScaleTo(ins, 0.5f, 0.1f, 0);
+        CommonManager.Instance.MoveToXY(ins, -190, 780, 0.1f, 0);
         yield return new WaitForSeconds(0.15f);
         iTween.Stop(ins);
     }
 
     void UpdateExp()
     {
-        float pre_level = SingletonMonoBehaviour<CommonManager>.Instance.getLevel(exp);
+        float pre_level = CommonManager.Instance.getLevel(exp);
         // Level is capped at 50, and exp stops increasing there.
         if (pre_level >= 50)
         {
@@ -693,7 +693,7 @@ public class PlayGUI : MonoBehaviour
         }
         exp++;
         
-        float new_level = SingletonMonoBehaviour<CommonManager>.Instance.getLevel(exp);
+        float new_level = CommonManager.Instance.getLevel(exp);
         // Only a change in the integer part counts as a level up. The fractional part drives the
         // exp bar.
         if ((int)pre_level < (int)new_level)
@@ -701,19 +701,19 @@ public class PlayGUI : MonoBehaviour
             text_level.text = "Lv." + ((int)new_level).ToString();
             level = (int)new_level;
 
-            SingletonMonoBehaviour<SoundManager>.Instance.PlaySE(3);
-            SingletonMonoBehaviour<SoundManager>.Instance.PlayVoice(7);
+            SoundManager.Instance.PlaySE(3);
+            SoundManager.Instance.PlayVoice(7);
 
-            SingletonMonoBehaviour<CommonManager>.Instance.GetPrefab("Prefab/effect_levelup2", new Vector2(image_player.transform.position.x, image_player.transform.position.y + 0.5f), 2f);
+            CommonManager.Instance.GetPrefab("Prefab/effect_levelup2", new Vector2(image_player.transform.position.x, image_player.transform.position.y + 0.5f), 2f);
         }
         if (new_level >= 50)
         {
-            SingletonMonoBehaviour<CommonManager>.Instance.setBarPercent(transform_exp, 190, 1);
+            CommonManager.Instance.setBarPercent(transform_exp, 190, 1);
             text_level.text = "Lv.MAX";
         }
         else
         {
-            SingletonMonoBehaviour<CommonManager>.Instance.setBarPercent(transform_exp, 190, new_level - (int)new_level);
+            CommonManager.Instance.setBarPercent(transform_exp, 190, new_level - (int)new_level);
         }
     }
 
@@ -736,27 +736,27 @@ public class PlayGUI : MonoBehaviour
                 // The heal is larger when the gauge is lower. At value 0.7, per is 0.3, so the
                 // gauge gains 0.04 + 0.004 = 0.044. Slider clamps the value to its max.
                 slider_script.value += 0.04f + 0.04f * per/3;
-                GameObject one_heal_ins2 = SingletonMonoBehaviour<CommonManager>.Instance.GetPrefab("Prefab/effect_one_heal", new Vector2(-2.2f + slider_script.value * 4.8f, 2.1f), 2);
+                GameObject one_heal_ins2 = CommonManager.Instance.GetPrefab("Prefab/effect_one_heal", new Vector2(-2.2f + slider_script.value * 4.8f, 2.1f), 2);
                 break;
             case GAUGE_CHARA_HEAL:
                 per = 1 - slider_script.value;
                 // At value 0.5 the gauge gains 0.08 + 0.02 = 0.10.
                 slider_script.value += 0.08f + 0.08f * per /2;
-                GameObject one_heal_ins3 = SingletonMonoBehaviour<CommonManager>.Instance.GetPrefab("Prefab/effect_one_heal", new Vector2(-2.2f + slider_script.value * 4.8f, 2.1f), 2);
-                GameObject cure_ins = SingletonMonoBehaviour<CommonManager>.Instance.GetPrefab("Prefab/effect_chara_heal", new Vector2(-2.2f + slider_script.value * 4.8f, 2.1f), 2);
+                GameObject one_heal_ins3 = CommonManager.Instance.GetPrefab("Prefab/effect_one_heal", new Vector2(-2.2f + slider_script.value * 4.8f, 2.1f), 2);
+                GameObject cure_ins = CommonManager.Instance.GetPrefab("Prefab/effect_chara_heal", new Vector2(-2.2f + slider_script.value * 4.8f, 2.1f), 2);
                 break;
             case GAUGE_HEAL:
                 per = 1 - slider_script.value;
                 // At value 0.5 the gauge gains 0.12 + 0.06 = 0.18.
                 slider_script.value += 0.12f + 0.12f*per;
-                GameObject one_heal_ins = SingletonMonoBehaviour<CommonManager>.Instance.GetPrefab("Prefab/effect_one_heal",new Vector2(-2.2f + slider_script.value * 4.8f, 2.1f), 2);
-                GameObject heal_ins = SingletonMonoBehaviour<CommonManager>.Instance.GetPrefab("Prefab/effect_heal", new Vector2(-2.2f + slider_script.value * 4.8f, 2.1f), 2);
-                SingletonMonoBehaviour<SoundManager>.Instance.PlaySE(27);
+                GameObject one_heal_ins = CommonManager.Instance.GetPrefab("Prefab/effect_one_heal",new Vector2(-2.2f + slider_script.value * 4.8f, 2.1f), 2);
+                GameObject heal_ins = CommonManager.Instance.GetPrefab("Prefab/effect_heal", new Vector2(-2.2f + slider_script.value * 4.8f, 2.1f), 2);
+                SoundManager.Instance.PlaySE(27);
                 break;
             case GAUGE_MISS:
                 // A miss removes 0.7 at once, so a gauge at or below 0.7 ends the game right here.
                 slider_script.value += -0.7f;
-                GameObject miss_ins = SingletonMonoBehaviour<CommonManager>.Instance.GetPrefab("Prefab/effect_gauge_miss", new Vector2(-2.2f + slider_script.value * 4.8f, 2.1f), 2);
+                GameObject miss_ins = CommonManager.Instance.GetPrefab("Prefab/effect_gauge_miss", new Vector2(-2.2f + slider_script.value * 4.8f, 2.1f), 2);
                 break;
             case GAUGE_NORMAL:
                 // The drain grows with count_max and with how full the gauge is. With count_max 1
@@ -779,17 +779,17 @@ public class PlayGUI : MonoBehaviour
     IEnumerator CutIn()
     {
         image_cutin.transform.SetAsLastSibling();
-        SingletonMonoBehaviour<SoundManager>.Instance.PlayVoice(1);
-        SingletonMonoBehaviour<CommonManager>.Instance.ScaleFromTo(GameObject.Find("TextReady"), 0.5f, 1, 0.5f, 0.1f);
+        SoundManager.Instance.PlayVoice(1);
+        CommonManager.Instance.ScaleFromTo(GameObject.Find("TextReady"), 0.5f, 1, 0.5f, 0.1f);
         // Charas numbered above 61 get a different cut-in image offset.
-        if (SingletonMonoBehaviour<CommonManager>.Instance.getCharaNo() > 61)
+        if (CommonManager.Instance.getCharaNo() > 61)
         {
             (image_cutin.transform.FindChild("Image")).transform.localPosition = new Vector2(0, 120);
         }
   
-        SingletonMonoBehaviour<CommonManager>.Instance.MoveToX(image_cutin, 0, 0.5f, 0,false);
+        CommonManager.Instance.MoveToX(image_cutin, 0, 0.5f, 0,false);
         yield return new WaitForSeconds(1.5f);
-        SingletonMonoBehaviour<CommonManager>.Instance.MoveToX(image_cutin, -1200, 0.4f, 0,false);
+        CommonManager.Instance.MoveToX(image_cutin, -1200, 0.4f, 0,false);
         yield return new WaitForSeconds(0.4f);
         image_cutin.SetActive(false);
     }
@@ -800,12 +800,12 @@ public class PlayGUI : MonoBehaviour
         {
             yield break;
         }
-        SingletonMonoBehaviour<RankingManager>.Instance.SighUp(SingletonMonoBehaviour<DataBaseManager>.Instance.getString("NAME"));
+        RankingManager.Instance.SighUp(DataBaseManager.Instance.getString("NAME"));
 
         button_title.GetComponent<Button>().interactable = false;
         button_retry.GetComponent<Button>().interactable = false;
 
-        SingletonMonoBehaviour<SoundManager>.Instance.StopBGM();
+        SoundManager.Instance.StopBGM();
         iTween.Stop(image_player);
         game_type = eGameType.TYPE_CLEAR;
         text_timeup.SetActive(true);
@@ -815,14 +815,14 @@ public class PlayGUI : MonoBehaviour
         if (miss_time > 0.9f)
         {
             text_timeup.GetComponent<Text>().text = "そこまで！";
-            SingletonMonoBehaviour<SoundManager>.Instance.PlayVoice(4);
+            SoundManager.Instance.PlayVoice(4);
         }
         else
         {
-            SingletonMonoBehaviour<SoundManager>.Instance.PlayVoice(3);
+            SoundManager.Instance.PlayVoice(3);
         }
 
-        SingletonMonoBehaviour<CommonManager>.Instance.MoveRightToLeft(text_timeup,3, 0);
+        CommonManager.Instance.MoveRightToLeft(text_timeup,3, 0);
 
         int move_x = 0;
         int move_y = 0;
@@ -849,43 +849,43 @@ public class PlayGUI : MonoBehaviour
         yield return new WaitForSeconds(1f);
         if (score > 0)
         {
-            SingletonMonoBehaviour<CommonManager>.Instance.Jump(image_player);
+            CommonManager.Instance.Jump(image_player);
             // The final bonus is a tenth of the score, raised by level/50. For example, score 1000
             // at level 25 gives 100 + 50 = 150. Type -2 makes it count before the score is saved.
             AddScore(score/MIN_SCORE + score/MIN_SCORE * level / 50, image_player.transform.position.x, image_player.transform.position.y +0.5f,-2);
         }
 
         yield return new WaitForSeconds(0.1f);
-        SingletonMonoBehaviour<CommonManager>.Instance.setScore(score);
-        SingletonMonoBehaviour<CommonManager>.Instance.setPresent(present);
-        SingletonMonoBehaviour<CommonManager>.Instance.setCount(count);
+        CommonManager.Instance.setScore(score);
+        CommonManager.Instance.setPresent(present);
+        CommonManager.Instance.setCount(count);
         // The name prompt appears only on an early play while the default name is still set.
-        if (SingletonMonoBehaviour<DataBaseManager>.Instance.getData("PLAYCOUNT") <= 1 && SingletonMonoBehaviour<DataBaseManager>.Instance.getString("NAME") == "名無し")
+        if (DataBaseManager.Instance.getData("PLAYCOUNT") <= 1 && DataBaseManager.Instance.getString("NAME") == "名無し")
         {
             yield return new WaitForSeconds(1.5f);
 
             image_name.SetActive(true);
             image_name.transform.SetAsLastSibling();
-            SingletonMonoBehaviour<CommonManager>.Instance.MoveToY(image_name, -100, 0.5f, 0, 0);
-            yield return StartCoroutine(SingletonMonoBehaviour<CommonManager>.Instance.WaitInputOk());
+            CommonManager.Instance.MoveToY(image_name, -100, 0.5f, 0, 0);
+            yield return StartCoroutine(CommonManager.Instance.WaitInputOk());
 
-            SingletonMonoBehaviour<CommonManager>.Instance.MoveToY(image_name, 1920, 0.5f, 0, 2);
+            CommonManager.Instance.MoveToY(image_name, 1920, 0.5f, 0, 2);
             string name = GameObject.Find("InputFieldName").GetComponent<InputField>().text;
             // An empty input falls back to the default name.
             if (name == string.Empty)
             {
                 name = "名無し";
             }
-            SingletonMonoBehaviour<DataBaseManager>.Instance.setData("NAME", name);
+            DataBaseManager.Instance.setData("NAME", name);
             yield return new WaitForSeconds(0.1f);
-            SingletonMonoBehaviour<RankingManager>.Instance.ChangeName(name);
+            RankingManager.Instance.ChangeName(name);
             yield return new WaitForSeconds(0.3f);
         }
-        SingletonMonoBehaviour<RankingManager>.Instance.SendRanking(RankingManager.RankingType.Ranking, score);
+        RankingManager.Instance.SendRanking(RankingManager.RankingType.Ranking, score);
         yield return new WaitForSeconds(2f);
         // Exp is written only at the end, so leaving the scene before this line loses the exp
         // gained in this game.
-        SingletonMonoBehaviour<DataBaseManager>.Instance.setCharaExpOverWrite(SingletonMonoBehaviour<CommonManager>.Instance.getCharaNo(), exp);
+        DataBaseManager.Instance.setCharaExpOverWrite(CommonManager.Instance.getCharaNo(), exp);
         yield return new WaitForSeconds(0.5f);
                 
         SceneManager.LoadScene("result");
@@ -921,7 +921,7 @@ public class PlayGUI : MonoBehaviour
             {
                 float x = Input.touches[i].position.x;
                 float y = Input.touches[i].position.y;
-                Collider2D collider = SingletonMonoBehaviour<CommonManager>.Instance.getTouchCollider2D(x,y);
+                Collider2D collider = CommonManager.Instance.getTouchCollider2D(x,y);
                 if (collider == null)
                 {
                     Debug.Log("null");
@@ -944,7 +944,7 @@ public class PlayGUI : MonoBehaviour
                 int bonus = chara.GetComponent<PlayerScript>().getLevel(x,y);
                 if (bonus > 0)
                 {
-                    SingletonMonoBehaviour<SoundManager>.Instance.PlaySE(13);
+                    SoundManager.Instance.PlaySE(13);
                     AddScore((int)score_limit_time, chara.transform.position.x, chara.transform.position.y + 0.5f,bonus);
                     UpdateBar(GAUGE_CHARA_HEAL);
                     is_chara = false;

@@ -107,7 +107,7 @@ public class PlayerScript : MonoBehaviour {
             GameObject obj;
             // The flying copy is a separate object 0.75 above the card and uses the card's sprite,
             // so the card itself can vanish at once.
-            obj = SingletonMonoBehaviour<CommonManager>.Instance.GetPrefab("Prefab/Chara", new Vector2(this.transform.position.x,0.75f + this.transform.position.y));
+            obj = CommonManager.Instance.GetPrefab("Prefab/Chara", new Vector2(this.transform.position.x,0.75f + this.transform.position.y));
             obj.GetComponent<SpriteRenderer>().sprite = this.GetComponent<Image>().sprite;
 
             //EdgeTrailを入れ込む為の処理
@@ -120,16 +120,16 @@ public class PlayerScript : MonoBehaviour {
             // The copy moves 0.5 in the flicked direction over 0.3.
             switch (dir) {
                 case (int)E_DIR.UP:
-                    SingletonMonoBehaviour<CommonManager>.Instance.MoveToY(obj, obj.transform.position.y + 0.5f, 0.3f);
+                    CommonManager.Instance.MoveToY(obj, obj.transform.position.y + 0.5f, 0.3f);
                     break;
                 case (int)E_DIR.LEFT:
-                    SingletonMonoBehaviour<CommonManager>.Instance.MoveToX(obj, obj.transform.position.x - 0.5f, 0.3f);
+                    CommonManager.Instance.MoveToX(obj, obj.transform.position.x - 0.5f, 0.3f);
                     break;
                 case (int)E_DIR.DOWN:
-                    SingletonMonoBehaviour<CommonManager>.Instance.MoveToY(obj, obj.transform.position.y - 0.5f, 0.3f);
+                    CommonManager.Instance.MoveToY(obj, obj.transform.position.y - 0.5f, 0.3f);
                     break;
                 case (int)E_DIR.RIGHT:
-                    SingletonMonoBehaviour<CommonManager>.Instance.MoveToX(obj, obj.transform.position.x + 0.5f, 0.3f);
+                    CommonManager.Instance.MoveToX(obj, obj.transform.position.x + 0.5f, 0.3f);
                     break;
                 default:
                     break;
@@ -140,10 +140,10 @@ public class PlayerScript : MonoBehaviour {
 
         } else {
             //フリックしたが失敗なら元に戻る
-            SingletonMonoBehaviour<SoundManager>.Instance.PlaySE(6);
+            SoundManager.Instance.PlaySE(6);
             // On failure the card stays in play, but is_flick is already cleared, so a new
             // setPosition is needed before the next judgment.
-            SingletonMonoBehaviour<CommonManager>.Instance.Shake(this.gameObject,0.1f,0.2f);
+            CommonManager.Instance.Shake(this.gameObject,0.1f,0.2f);
         }
         return rt;
     }
@@ -169,7 +169,7 @@ public class PlayerScript : MonoBehaviour {
             type = (int)E_CARD.DIR;
             // Only the four E_DIR cases below get an arrow and a colour; any other value leaves
             // text_dir as it was.
-            dir = SingletonMonoBehaviour<CommonManager>.Instance.GetRandomRange(1, 4);
+            dir = CommonManager.Instance.GetRandomRange(1, 4);
             text_count.text = string.Empty;
             // MoveLoop shifts text_dir, so its saved position is restored before it loops again.
             text_dir.transform.localPosition = text_dir_pos;
@@ -193,10 +193,10 @@ public class PlayerScript : MonoBehaviour {
                 default:
                     break;
             }
-            SingletonMonoBehaviour<CommonManager>.Instance.MoveLoop(text_dir.gameObject,dir);
-            var chara = SingletonMonoBehaviour<CommonManager>.Instance.getChara();
+            CommonManager.Instance.MoveLoop(text_dir.gameObject,dir);
+            var chara = CommonManager.Instance.getChara();
             chara_no = chara.Key;
-            image_chara.sprite = SingletonMonoBehaviour<CommonManager>.Instance.GetSprite(chara_no);
+            image_chara.sprite = CommonManager.Instance.GetSprite(chara_no);
             level = chara.Value;
         } else {
             //アラベスクカード
@@ -206,9 +206,9 @@ public class PlayerScript : MonoBehaviour {
             // Colours alternate in blocks of ten: counts 1–10 give 0 and pink, and 11–20 give 1
             // and blue. For example, count 15 gives 14/10 = 1, and 1 % 2 = 1, so blue.
             if ((count - 1) / 10 % 2 == 0) {
-                image_chara.sprite = SingletonMonoBehaviour<CommonManager>.Instance.GetSprite((int)E_CARD.PINK);
+                image_chara.sprite = CommonManager.Instance.GetSprite((int)E_CARD.PINK);
             } else {
-                image_chara.sprite = SingletonMonoBehaviour<CommonManager>.Instance.GetSprite((int)E_CARD.BLUE);
+                image_chara.sprite = CommonManager.Instance.GetSprite((int)E_CARD.BLUE);
             }
         }
 
@@ -216,12 +216,12 @@ public class PlayerScript : MonoBehaviour {
         // Resets the alpha that UpdateAlpha faded to 0.
         image_chara.color = Color.white;
 
-        SingletonMonoBehaviour<CommonManager>.Instance.ScaleFromTo(this.gameObject, 0.2f, 1f,0.3f,0f);
+        CommonManager.Instance.ScaleFromTo(this.gameObject, 0.2f, 1f,0.3f,0f);
     }
 
     //ジャンプ
     public void Jump() {
-        SingletonMonoBehaviour<CommonManager>.Instance.Jump(this.gameObject);
+        CommonManager.Instance.Jump(this.gameObject);
     }
 
     //タッチ（UIなのでタッチはUIのみ。それ以外はスライドで取得）
@@ -265,7 +265,7 @@ public class PlayerScript : MonoBehaviour {
 
         if (jump) {
             //ジャンプアニメ            
-            SingletonMonoBehaviour<CommonManager>.Instance.Jump(this.gameObject);
+            CommonManager.Instance.Jump(this.gameObject);
 
             //フェードアウト
             iTween.ValueTo(this.gameObject, iTween.Hash("from", 1f, "to", 0f, "time", 0.2f, "delay", 0.5f, "onUpdate", "UpdateAlpha"));

@@ -12,7 +12,7 @@ public class PrefabPoolManager : SingletonMonoBehaviour<PrefabPoolManager>
 	void Awake()
 	{
 		///おなじゲームオブジェクトがあったら削除
-		if (this != SingletonMonoBehaviour<PrefabPoolManager>.Instance)
+		if (this != PrefabPoolManager.Instance)
 		{
 			GameObject.Destroy(this);
 			return;

@@ -51,42 +51,42 @@ public class ResultGUI : MonoBehaviour {
 	public void OnReview() {
 
 		if ( is_get || is_review ) return;
-        if( SingletonMonoBehaviour<CommonManager>.Instance.IsButton(0.2f) ) return;
+        if( CommonManager.Instance.IsButton(0.2f) ) return;
 
-        SingletonMonoBehaviour<SoundManager>.Instance.PlaySE( 7 );
-        SingletonMonoBehaviour<CommonManager>.Instance.Review();
+        SoundManager.Instance.PlaySE( 7 );
+        CommonManager.Instance.Review();
 	}
 
 	public void OnRanking() {
 
-        if( SingletonMonoBehaviour<CommonManager>.Instance.IsButton(0.2f) ) return;
+        if( CommonManager.Instance.IsButton(0.2f) ) return;
         if ( is_get || is_review ) return;
 		
-        SingletonMonoBehaviour<SoundManager>.Instance.PlaySE( 7 );
-        SingletonMonoBehaviour<RankingManager>.Instance.ShowRanking();
+        SoundManager.Instance.PlaySE( 7 );
+        RankingManager.Instance.ShowRanking();
 	}
 
 	public void OnPlay() {
 
-        if( SingletonMonoBehaviour<CommonManager>.Instance.IsButton(0.2f) ) return;
+        if( CommonManager.Instance.IsButton(0.2f) ) return;
 		
-        SingletonMonoBehaviour<SoundManager>.Instance.PlaySE( 7 );
+        SoundManager.Instance.PlaySE( 7 );
         
-        SingletonMonoBehaviour<FadeManager>.Instance.LoadLevel( "play", 0.2f );
+        FadeManager.Instance.LoadLevel( "play", 0.2f );
 	}
 
 	public void OnTitle() {
 
-        if( SingletonMonoBehaviour<CommonManager>.Instance.IsButton(0.2f) ) return;
+        if( CommonManager.Instance.IsButton(0.2f) ) return;
 
-        SingletonMonoBehaviour<SoundManager>.Instance.PlaySE( 6 );
-		SingletonMonoBehaviour<FadeManager>.Instance.LoadLevel( "title", 0.2f );
+        SoundManager.Instance.PlaySE( 6 );
+		FadeManager.Instance.LoadLevel( "title", 0.2f );
 	}
 
 	public void OnPresent() {
 		// The 3.5 s lockout roughly covers the gift animation in Present, so a second tap cannot
 		// start a second draw.
-		if( SingletonMonoBehaviour<CommonManager>.Instance.IsButton(3.5f) ) return;
+		if( CommonManager.Instance.IsButton(3.5f) ) return;
 
 		StartCoroutine( Present() );
 		// When the movie button offers a level-up rather than a boost it stays usable after the
@@ -99,11 +99,11 @@ public class ResultGUI : MonoBehaviour {
 
 	public void OnMovie(){
 
-		if( SingletonMonoBehaviour<CommonManager>.Instance.IsButton(1f) ) return;
+		if( CommonManager.Instance.IsButton(1f) ) return;
 
 		image_movie_prev.SetActive( true );
 
-		SingletonMonoBehaviour<CommonManager>.Instance.ScaleFromTo( image_movie_prev, 0f, 1f, 0.4f );
+		CommonManager.Instance.ScaleFromTo( image_movie_prev, 0f, 1f, 0.4f );
 
 		StartCoroutine( MovieCoroutine() );
 	}
@@ -111,7 +111,7 @@ public class ResultGUI : MonoBehaviour {
 	private IEnumerator MovieCoroutine() {
 		yield return new WaitForSeconds( 1f );
 
-		SingletonMonoBehaviour<AdfuriManager>.Instance.playMovieReward();
+		AdfuriManager.Instance.playMovieReward();
 
 	}
 
@@ -132,15 +132,15 @@ public class ResultGUI : MonoBehaviour {
 
 			//報酬+60%
 			if( is_levelup ) {
-				float level = SingletonMonoBehaviour<DataBaseManager>.Instance.getCharaLevel( SingletonMonoBehaviour<CommonManager>.Instance.getCharaNo() );
+				float level = DataBaseManager.Instance.getCharaLevel( CommonManager.Instance.getCharaNo() );
 				if( level == -1 ) {
 				}else if( level < 50 ) {
-					SingletonMonoBehaviour<DataBaseManager>.Instance.setCharaLevel( SingletonMonoBehaviour<CommonManager>.Instance.getCharaNo(), ( int )level + 1 );
-					SingletonMonoBehaviour<SoundManager>.Instance.PlayVoice( 7, 0.3f );
-					SingletonMonoBehaviour<SoundManager>.Instance.PlaySE( 3 );
-					SingletonMonoBehaviour<CommonManager>.Instance.GetPrefab( "Prefab/effect_levelup", new Vector2( image_chara.transform.position.x, image_chara.transform.position.y + 0.5f ), 2f );
-					SingletonMonoBehaviour<CommonManager>.Instance.GetPrefab( "Prefab/effect_sing", new Vector2( image_chara.transform.position.x, image_chara.transform.position.y + 0.5f ), 3f );
-					SingletonMonoBehaviour<CommonManager>.Instance.Jump( image_chara );
+					DataBaseManager.Instance.setCharaLevel( CommonManager.Instance.getCharaNo(), ( int )level + 1 );
+					SoundManager.Instance.PlayVoice( 7, 0.3f );
+					SoundManager.Instance.PlaySE( 3 );
+					CommonManager.Instance.GetPrefab( "Prefab/effect_levelup", new Vector2( image_chara.transform.position.x, image_chara.transform.position.y + 0.5f ), 2f );
+					CommonManager.Instance.GetPrefab( "Prefab/effect_sing", new Vector2( image_chara.transform.position.x, image_chara.transform.position.y + 0.5f ), 3f );
+					CommonManager.Instance.Jump( image_chara );
 					UpdateLevel();
 				}
 				button_movie.SetActive( false );
@@ -152,17 +152,17 @@ public class ResultGUI : MonoBehaviour {
 				if( present > 100 ){
 					present = 100;
 				}
-				SingletonMonoBehaviour<CommonManager>.Instance.GetPrefab( "Prefab/effect_ray", new Vector2( button_present.transform.position.x, button_present.transform.position.y + 0.5f ), 2f );
+				CommonManager.Instance.GetPrefab( "Prefab/effect_ray", new Vector2( button_present.transform.position.x, button_present.transform.position.y + 0.5f ), 2f );
 
 				// The counter animates from the stored chance to the local one; only the local
 				// field changes, so the raise lasts for this screen alone.
-				iTween.ValueTo ( gameObject, iTween.Hash ( "from", SingletonMonoBehaviour<CommonManager>.Instance.getPresent(), "to", present, 
+				iTween.ValueTo ( gameObject, iTween.Hash ( "from", CommonManager.Instance.getPresent(), "to", present, 
 			                                           "time", 0.2f, "onUpdate", "UpdatePresent" ) );
 
 				button_movie.SetActive( false );
 				image_movie_prev.SetActive( false );
 
-				SingletonMonoBehaviour<SoundManager>.Instance.PlaySE( 4 );
+				SoundManager.Instance.PlaySE( 4 );
 			}
 
 			break;
@@ -181,7 +181,7 @@ public class ResultGUI : MonoBehaviour {
 
 
 	public void OnTwitterPlus() {
-		if( SingletonMonoBehaviour<CommonManager>.Instance.IsButton(0.2f) ) return;
+		if( CommonManager.Instance.IsButton(0.2f) ) return;
         if ( is_get || is_review ) return;
 
 		// Same cap as the video boost, with 40: 80 + 40 gives 100.
@@ -189,109 +189,109 @@ public class ResultGUI : MonoBehaviour {
 		if( present > 100 ){
 			present = 100;
 		}
-		SingletonMonoBehaviour<CommonManager>.Instance.GetPrefab( "Prefab/effect_ray", new Vector2( button_present.transform.position.x, button_present.transform.position.y + 0.5f ), 2f );
+		CommonManager.Instance.GetPrefab( "Prefab/effect_ray", new Vector2( button_present.transform.position.x, button_present.transform.position.y + 0.5f ), 2f );
 		
-		iTween.ValueTo ( gameObject, iTween.Hash ( "from", SingletonMonoBehaviour<CommonManager>.Instance.getPresent(), "to", present, 
+		iTween.ValueTo ( gameObject, iTween.Hash ( "from", CommonManager.Instance.getPresent(), "to", present, 
 		                                          "time", 0.2f, "onUpdate", "UpdatePresent" ) );
 		
 		button_twitter_plus.SetActive( false );
 
-		SingletonMonoBehaviour<SoundManager>.Instance.PlaySE( 4 );
-		SingletonMonoBehaviour<CommonManager>.Instance.Twitter( -1 );
+		SoundManager.Instance.PlaySE( 4 );
+		CommonManager.Instance.Twitter( -1 );
 
 	}
 
 	public void OnTwitter() {
-        if( SingletonMonoBehaviour<CommonManager>.Instance.IsButton(0.2f) ) return;
+        if( CommonManager.Instance.IsButton(0.2f) ) return;
         if ( is_get || is_review ) return;
 		
-		SingletonMonoBehaviour<CommonManager>.Instance.Twitter( 0 );
+		CommonManager.Instance.Twitter( 0 );
 	}
 
 	public void OnTwitterGet() {
-		if( SingletonMonoBehaviour<CommonManager>.Instance.IsButton(0.2f) ) return;
+		if( CommonManager.Instance.IsButton(0.2f) ) return;
 
-		SingletonMonoBehaviour<CommonManager>.Instance.Twitter( get_no );
+		CommonManager.Instance.Twitter( get_no );
 	}
 
 	private IEnumerator Present() {
 
-		SingletonMonoBehaviour<SoundManager>.Instance.PlaySE( 8 );
+		SoundManager.Instance.PlaySE( 8 );
 		button_present.SetActive( false );
 		image_present.SetActive( true );
 
-		SingletonMonoBehaviour<CommonManager>.Instance.ScaleFromTo( image_present, 0f, 0.5f, 0.5f );
+		CommonManager.Instance.ScaleFromTo( image_present, 0f, 0.5f, 0.5f );
 		yield return new WaitForSeconds( 0.2f );
 
-		SingletonMonoBehaviour<CommonManager>.Instance.GetPrefab( "Prefab/effect_bat", image_present.transform.position, 3f );
-		SingletonMonoBehaviour<SoundManager>.Instance.PlaySE( 24 );
+		CommonManager.Instance.GetPrefab( "Prefab/effect_bat", image_present.transform.position, 3f );
+		SoundManager.Instance.PlaySE( 24 );
 		yield return new WaitForSeconds( 0.6f );
 
-		SingletonMonoBehaviour<CommonManager>.Instance.Shake( image_present, 0.1f, 1f );
+		CommonManager.Instance.Shake( image_present, 0.1f, 1f );
 		yield return new WaitForSeconds( 1f );
-		SingletonMonoBehaviour<CommonManager>.Instance.RotateZ( image_present, 0f, 360 * 3, 0.6f );
-		SingletonMonoBehaviour<CommonManager>.Instance.GetPrefab( "Prefab/effect_charge", image_present.transform.position, 2f );
-		SingletonMonoBehaviour<SoundManager>.Instance.PlaySE( 26 );
+		CommonManager.Instance.RotateZ( image_present, 0f, 360 * 3, 0.6f );
+		CommonManager.Instance.GetPrefab( "Prefab/effect_charge", image_present.transform.position, 2f );
+		SoundManager.Instance.PlaySE( 26 );
 		yield return new WaitForSeconds( 0.3f );
-		SingletonMonoBehaviour<CommonManager>.Instance.ScaleDown( image_present, 0.5f, 0f );
+		CommonManager.Instance.ScaleDown( image_present, 0.5f, 0f );
 
 		// The gift always pays out at 100 or more; below that the odds are present + 4 out of 100,
 		// for example present 30 gives 34/100.
-		if( present >= 100 || SingletonMonoBehaviour<CommonManager>.Instance.GetRandom( present + 4, 100 ) ){
+		if( present >= 100 || CommonManager.Instance.GetRandom( present + 4, 100 ) ){
 
 			//ガチャ(レアが出づらくなる)
 			do {
-				get_no = SingletonMonoBehaviour<CommonManager>.Instance.GetRandomRange( 1, 100, 0 );
-			} while( get_no > 61 && SingletonMonoBehaviour<CommonManager>.Instance.GetRandom( 2, 3 ) );
+				get_no = CommonManager.Instance.GetRandomRange( 1, 100, 0 );
+			} while( get_no > 61 && CommonManager.Instance.GetRandom( 2, 3 ) );
 
 			// -1 marks a character not yet owned, so it is inserted; owned ones gain one level up
 			// to the cap of 50, and at 50 nothing is written.
-			float level = SingletonMonoBehaviour<DataBaseManager>.Instance.getCharaLevel( get_no );
+			float level = DataBaseManager.Instance.getCharaLevel( get_no );
 			if( level == -1 ) {
-				SingletonMonoBehaviour<DataBaseManager>.Instance.insertChara( get_no );
+				DataBaseManager.Instance.insertChara( get_no );
 			}else if( level < 50 ) {
-				SingletonMonoBehaviour<DataBaseManager>.Instance.setCharaLevel( get_no, ( int )level + 1 );
+				DataBaseManager.Instance.setCharaLevel( get_no, ( int )level + 1 );
 			}
 
 			// The database write happens before this wait, so leaving the scene mid-animation
 			// still keeps the gift.
 			yield return new WaitForSeconds( 0.8f );
-			SingletonMonoBehaviour<SoundManager>.Instance.PlaySE( 3 );
-			SingletonMonoBehaviour<CommonManager>.Instance.ScaleFromTo( image_present, 0f, 1f, 0.5f );
-			SingletonMonoBehaviour<CommonManager>.Instance.RotateY( image_present, 180f, 0f, 0.3f );
-			SingletonMonoBehaviour<CommonManager>.Instance.SetActive( GameObject.Find( "ImageUra" ), false, 0.15f );
-			SingletonMonoBehaviour<CommonManager>.Instance.ScaleLoop( text_new.gameObject, 1.1f );
+			SoundManager.Instance.PlaySE( 3 );
+			CommonManager.Instance.ScaleFromTo( image_present, 0f, 1f, 0.5f );
+			CommonManager.Instance.RotateY( image_present, 180f, 0f, 0.3f );
+			CommonManager.Instance.SetActive( GameObject.Find( "ImageUra" ), false, 0.15f );
+			CommonManager.Instance.ScaleLoop( text_new.gameObject, 1.1f );
 			
 			image_present.transform.FindChild( "TextNo" ).GetComponent<Text>().text = "No." + get_no.ToString();
 
             yield return new WaitForSeconds( 0.1f );
-			SingletonMonoBehaviour<CommonManager>.Instance.GetPrefab( "Prefab/effect_light_magic", image_present.transform.position, 3f );
-			image_charactor.GetComponent<Image>().sprite = SingletonMonoBehaviour<CommonManager>.Instance.GetSprite( get_no );
-			text_get.text = SingletonMonoBehaviour<CommonManager>.Instance.GetName( get_no );
-			SingletonMonoBehaviour<CommonManager>.Instance.Jump( image_charactor );
-			SingletonMonoBehaviour<CommonManager>.Instance.RotateLoop( image_charactor, false );
-			SingletonMonoBehaviour<CommonManager>.Instance.GetPrefab( "Prefab/effect_sing", new Vector2( image_charactor.transform.position.x, image_charactor.transform.position.y + 0.5f ), 3f );
+			CommonManager.Instance.GetPrefab( "Prefab/effect_light_magic", image_present.transform.position, 3f );
+			image_charactor.GetComponent<Image>().sprite = CommonManager.Instance.GetSprite( get_no );
+			text_get.text = CommonManager.Instance.GetName( get_no );
+			CommonManager.Instance.Jump( image_charactor );
+			CommonManager.Instance.RotateLoop( image_charactor, false );
+			CommonManager.Instance.GetPrefab( "Prefab/effect_sing", new Vector2( image_charactor.transform.position.x, image_charactor.transform.position.y + 0.5f ), 3f );
 			
 			// The local level is bumped here only to label the text; the stored value was already
 			// raised above.
 			if( level == -1 ) {
 				
-				SingletonMonoBehaviour<SoundManager>.Instance.PlaySE( 9 );
+				SoundManager.Instance.PlaySE( 9 );
 				if( get_no > 61 ) {
 					text_new.text = "レア！";
-					SingletonMonoBehaviour<SoundManager>.Instance.PlayVoice( 2 );
+					SoundManager.Instance.PlayVoice( 2 );
 				}else {
 					text_new.text = "NEW!";
-					SingletonMonoBehaviour<SoundManager>.Instance.PlayVoice( 9 );
+					SoundManager.Instance.PlayVoice( 9 );
 				}
 			}else {
 				if( level < 50 ) {
 					level ++;
 					text_new.color = new Color( 0.6f, 0.6f, 1f );
 					text_new.text = "Lv." + ( int )level;
-					SingletonMonoBehaviour<SoundManager>.Instance.PlayVoice( 7, 0.3f );
+					SoundManager.Instance.PlayVoice( 7, 0.3f );
 					yield return new WaitForSeconds( 0.1f );
-					SingletonMonoBehaviour<CommonManager>.Instance.GetPrefab( "Prefab/effect_levelup", image_present.transform.position, 2f );
+					CommonManager.Instance.GetPrefab( "Prefab/effect_levelup", image_present.transform.position, 2f );
 				}else {
 					text_new.color = new Color( 0.6f, 0.6f, 1f );
 					text_new.text = "Lv.MAX";
@@ -304,52 +304,52 @@ public class ResultGUI : MonoBehaviour {
 		}else {
 			yield return new WaitForSeconds( 0.8f );
 			image_present.SetActive( false );
-			SingletonMonoBehaviour<SoundManager>.Instance.PlaySE( 2 );
-			SingletonMonoBehaviour<SoundManager>.Instance.PlaySE( 14 );
-			SingletonMonoBehaviour<CommonManager>.Instance.GetPrefab( "Prefab/effect_noget", image_charactor.transform.position, 3f );
+			SoundManager.Instance.PlaySE( 2 );
+			SoundManager.Instance.PlaySE( 14 );
+			CommonManager.Instance.GetPrefab( "Prefab/effect_noget", image_charactor.transform.position, 3f );
 		}
 	}
 	
 	public void OnClosePresent() {
-		if( SingletonMonoBehaviour<CommonManager>.Instance.IsButton(0.2f) ) return;
+		if( CommonManager.Instance.IsButton(0.2f) ) return;
 
-		SingletonMonoBehaviour<SoundManager>.Instance.PlaySE( 6 );
+		SoundManager.Instance.PlaySE( 6 );
 		
 		// Clearing get_no makes a share after closing pass 0, the same as the plain share button.
 		get_no = 0;
 		
-		SingletonMonoBehaviour<CommonManager>.Instance.MoveToY( image_present, 1920, 0.5f, 0f, 2 );
+		CommonManager.Instance.MoveToY( image_present, 1920, 0.5f, 0f, 2 );
 		is_get = false;
 	}
 
     public void OnReviewOk() {
-        if ( SingletonMonoBehaviour<CommonManager>.Instance.IsButton(0.2f) ) return;
+        if ( CommonManager.Instance.IsButton(0.2f) ) return;
 
         is_review = false;
-        SingletonMonoBehaviour<SoundManager>.Instance.PlaySE( 7 );
-        SingletonMonoBehaviour<CommonManager>.Instance.InputOk();
+        SoundManager.Instance.PlaySE( 7 );
+        CommonManager.Instance.InputOk();
 
-        SingletonMonoBehaviour<CommonManager>.Instance.Review();
+        CommonManager.Instance.Review();
     }
 
     public void OnReviewNG() {
-        if ( SingletonMonoBehaviour<CommonManager>.Instance.IsButton(0.2f) ) return;
+        if ( CommonManager.Instance.IsButton(0.2f) ) return;
 
         is_review = false;
-        SingletonMonoBehaviour<SoundManager>.Instance.PlaySE( 6 );
-        SingletonMonoBehaviour<CommonManager>.Instance.InputOk();
+        SoundManager.Instance.PlaySE( 6 );
+        CommonManager.Instance.InputOk();
         
         // Declining for good stores REVIEW = 1, which LevelUp checks so the prompt is never shown
         // again.
-        SingletonMonoBehaviour<DataBaseManager>.Instance.setData( "REVIEW", 1 );
+        DataBaseManager.Instance.setData( "REVIEW", 1 );
     }
 
     public void OnReviewLater() {
-        if ( SingletonMonoBehaviour<CommonManager>.Instance.IsButton(0.2f) ) return;
+        if ( CommonManager.Instance.IsButton(0.2f) ) return;
 
         is_review = false;
-        SingletonMonoBehaviour<SoundManager>.Instance.PlaySE( 6 );
-        SingletonMonoBehaviour<CommonManager>.Instance.InputOk();
+        SoundManager.Instance.PlaySE( 6 );
+        CommonManager.Instance.InputOk();
     }
 
     private void UpdateBest( int best ){
@@ -367,16 +367,16 @@ public class ResultGUI : MonoBehaviour {
 	public void Init() {
  		// The play count is raised once per results screen and later drives the review prompt and
  		// the interstitial timing.
- 		int play_count = SingletonMonoBehaviour<DataBaseManager>.Instance.getData( "PLAYCOUNT" );
+ 		int play_count = DataBaseManager.Instance.getData( "PLAYCOUNT" );
         play_count ++;
         
-        SingletonMonoBehaviour<DataBaseManager>.Instance.setData( "PLAYCOUNT", play_count );
+        DataBaseManager.Instance.setData( "PLAYCOUNT", play_count );
         
-        SingletonMonoBehaviour<AdfuriManager>.Instance.ShowBannerAd();
-		SingletonMonoBehaviour<AdmobManager>.Instance.ShowBannerAd();
+        AdfuriManager.Instance.ShowBannerAd();
+		AdmobManager.Instance.ShowBannerAd();
         
-        int localBest = SingletonMonoBehaviour<DataBaseManager>.Instance.getData( "BEST" );
-        int score = SingletonMonoBehaviour<CommonManager>.Instance.getScore();
+        int localBest = DataBaseManager.Instance.getData( "BEST" );
+        int score = CommonManager.Instance.getScore();
         bool is_best = false;
 
 		text_high_score = GameObject.Find( "TextHighScore" ).GetComponent<Text>();
@@ -387,16 +387,16 @@ public class ResultGUI : MonoBehaviour {
         if( score > localBest ) {
             is_best = true;
 	        text_high_score.text = "更新!";
-	        SingletonMonoBehaviour<CommonManager>.Instance.ScaleLoop( text_high_score.gameObject, 1.1f );
+	        CommonManager.Instance.ScaleLoop( text_high_score.gameObject, 1.1f );
 
             iTween.ValueTo ( gameObject, iTween.Hash ( "from", localBest, "to", score, 
 			                                           "time", 0.5f, "delay", 1f, "onUpdate", "UpdateBest" ) );
 
-            SingletonMonoBehaviour<DataBaseManager>.Instance.setData( "BEST", score );
+            DataBaseManager.Instance.setData( "BEST", score );
             
-            SingletonMonoBehaviour<SoundManager>.Instance.PlayVoice( 6 );
+            SoundManager.Instance.PlayVoice( 6 );
 		}else {
-			SingletonMonoBehaviour<SoundManager>.Instance.PlayVoice( 5 );
+			SoundManager.Instance.PlayVoice( 5 );
 		}
         
 		text_score = GameObject.Find( "TextScore" ).GetComponent<Text>();
@@ -405,9 +405,9 @@ public class ResultGUI : MonoBehaviour {
 		                                           "time", 0.5f, "delay", 1f, "onUpdate", "UpdateScore" ) );
         
         text_rank = GameObject.Find( "TextRank" ).GetComponent<Text>();
-        int local_rank = SingletonMonoBehaviour<DataBaseManager>.Instance.getData( "RANK" );
-        int rank = SingletonMonoBehaviour<RankingManager>.Instance.MyRankList[RankingManager.RankingType.Ranking];
-        SingletonMonoBehaviour<CommonManager>.Instance.setRank( rank );
+        int local_rank = DataBaseManager.Instance.getData( "RANK" );
+        int rank = RankingManager.Instance.MyRankList[RankingManager.RankingType.Ranking];
+        CommonManager.Instance.setRank( rank );
         text_rank.text = string.Empty;
         // A stored rank of 0 or less means no earlier rank, shown as "(NEW". The stored rank is
         // replaced only when the new rank is positive and differs.
@@ -418,7 +418,7 @@ public class ResultGUI : MonoBehaviour {
         }
         if( rank > 0 && local_rank != rank ) {
             text_rank.text += "→" + rank.ToString() + "位";
-            SingletonMonoBehaviour<DataBaseManager>.Instance.setData( "RANK", rank );
+            DataBaseManager.Instance.setData( "RANK", rank );
         }
         text_rank.text += ")";
 
@@ -428,7 +428,7 @@ public class ResultGUI : MonoBehaviour {
         text_new = GameObject.Find( "TextNew" ).GetComponent<Text>();
         text_level = GameObject.Find( "TextLevel" ).GetComponent<Text>();
 		image_line = GameObject.Find( "ImageLine" );
-		SingletonMonoBehaviour<CommonManager>.Instance.SetX( image_line, 1000f );
+		CommonManager.Instance.SetX( image_line, 1000f );
 
 		image_exp = GameObject.Find( "ImageExp" );
         transform_exp = GameObject.Find( "ImageBar" ).GetComponent<RectTransform>();
@@ -436,20 +436,20 @@ public class ResultGUI : MonoBehaviour {
         image_present.SetActive( false );
 		button_present = GameObject.Find( "ButtonPresent" );
 		// Gift chance in percent: 0 hides the gift, and 100 or more means a certain win.
-		present = SingletonMonoBehaviour<CommonManager>.Instance.getPresent();
+		present = CommonManager.Instance.getPresent();
 		text_present = button_present.transform.FindChild( "Text" ).GetComponent<Text>();
 		text_present.text = "0%";
 		button_movie = GameObject.Find( "ButtonMovie" );
 		button_twitter_plus = GameObject.Find( "ButtonTwitterPlus" );
 		image_chara = GameObject.Find( "ImageChara" );
-		chara_no = SingletonMonoBehaviour<CommonManager>.Instance.getCharaNo();
-		image_chara.GetComponent<Image>().sprite = SingletonMonoBehaviour<CommonManager>.Instance.GetSprite( chara_no );
+		chara_no = CommonManager.Instance.getCharaNo();
+		image_chara.GetComponent<Image>().sprite = CommonManager.Instance.GetSprite( chara_no );
 		// キャラクター画面外へ
-		SingletonMonoBehaviour<CommonManager>.Instance.MoveFromX( image_chara, -1000f, 0.5f );
+		CommonManager.Instance.MoveFromX( image_chara, -1000f, 0.5f );
 		
-		SingletonMonoBehaviour<CommonManager>.Instance.RotateLoop( image_chara );
+		CommonManager.Instance.RotateLoop( image_chara );
 		
-		SingletonMonoBehaviour<CommonManager>.Instance.MoveFromX( image_exp, -1000f, 0.5f );
+		CommonManager.Instance.MoveFromX( image_exp, -1000f, 0.5f );
 
         image_review_chara = GameObject.Find( "ImageReviewChara" );
         image_review_chara2 = GameObject.Find( "ImageReviewChara2" );
@@ -488,43 +488,43 @@ public class ResultGUI : MonoBehaviour {
             // is under 50.
             if( present < 100 ) {
 
-                if( SingletonMonoBehaviour<CommonManager>.Instance.GetRandom( 1, 2 ) ) {
-                    if( SingletonMonoBehaviour<CommonManager>.Instance.GetRandom( 2, 3 ) ) {
+                if( CommonManager.Instance.GetRandom( 1, 2 ) ) {
+                    if( CommonManager.Instance.GetRandom( 2, 3 ) ) {
                         //プレゼント報酬ムービー出現
-				        SingletonMonoBehaviour<AdfuriManager>.Instance.setMovieRewardSrcObject( gameObject );
+				        AdfuriManager.Instance.setMovieRewardSrcObject( gameObject );
 				        button_movie.SetActive( true );
 
-				        SingletonMonoBehaviour<CommonManager>.Instance.RotateLoop( button_movie );
-				        SingletonMonoBehaviour<CommonManager>.Instance.MoveFromX( button_movie, 1000f, 0.5f, 1f );
+				        CommonManager.Instance.RotateLoop( button_movie );
+				        CommonManager.Instance.MoveFromX( button_movie, 1000f, 0.5f, 1f );
 				        button_movie.transform.FindChild( "Text" ).GetComponent<Text>().text = "+" + Mathf.Min( 100 - present, 60 ) + "%";
-                    }else if( SingletonMonoBehaviour<CommonManager>.Instance.GetRandom( 2, 3 ) ) {
+                    }else if( CommonManager.Instance.GetRandom( 2, 3 ) ) {
                         //プレゼントツイッター出現
                         button_twitter_plus.SetActive( true );
-                        SingletonMonoBehaviour<CommonManager>.Instance.RotateLoop( button_twitter_plus );
-                        SingletonMonoBehaviour<CommonManager>.Instance.MoveFromX( button_twitter_plus, 1000f, 0.5f, 1f );
+                        CommonManager.Instance.RotateLoop( button_twitter_plus );
+                        CommonManager.Instance.MoveFromX( button_twitter_plus, 1000f, 0.5f, 1f );
                         button_twitter_plus.transform.FindChild( "Text" ).GetComponent<Text>().text = "+" + Mathf.Min( 100 - present, 40 ) + "%";
-                    }else if( SingletonMonoBehaviour<DataBaseManager>.Instance.getCharaLevel( SingletonMonoBehaviour<CommonManager>.Instance.getCharaNo() ) < 50 ) {
+                    }else if( DataBaseManager.Instance.getCharaLevel( CommonManager.Instance.getCharaNo() ) < 50 ) {
                         //レベルアップ
-				        SingletonMonoBehaviour<AdfuriManager>.Instance.setMovieRewardSrcObject( gameObject );
+				        AdfuriManager.Instance.setMovieRewardSrcObject( gameObject );
                         is_levelup = true;
 				        button_movie.SetActive( true );
 
-				        SingletonMonoBehaviour<CommonManager>.Instance.RotateLoop( button_movie );
-				        SingletonMonoBehaviour<CommonManager>.Instance.MoveFromX( button_movie, 1000f, 0.5f, 1f );
+				        CommonManager.Instance.RotateLoop( button_movie );
+				        CommonManager.Instance.MoveFromX( button_movie, 1000f, 0.5f, 1f );
 				        button_movie.transform.FindChild( "Text" ).GetComponent<Text>().text = "LvUP";
                     }
                 }
 
             }else {
                 //レベルアップ
-                if( SingletonMonoBehaviour<CommonManager>.Instance.GetRandom( 1, 2 ) && SingletonMonoBehaviour<DataBaseManager>.Instance.getCharaLevel( SingletonMonoBehaviour<CommonManager>.Instance.getCharaNo() ) < 50 ) {
+                if( CommonManager.Instance.GetRandom( 1, 2 ) && DataBaseManager.Instance.getCharaLevel( CommonManager.Instance.getCharaNo() ) < 50 ) {
 
-				    SingletonMonoBehaviour<AdfuriManager>.Instance.setMovieRewardSrcObject( gameObject );
+				    AdfuriManager.Instance.setMovieRewardSrcObject( gameObject );
                     is_levelup = true;
 				    button_movie.SetActive( true );
 
-				    SingletonMonoBehaviour<CommonManager>.Instance.RotateLoop( button_movie );
-				    SingletonMonoBehaviour<CommonManager>.Instance.MoveFromX( button_movie, 1000f, 0.5f, 1f );
+				    CommonManager.Instance.RotateLoop( button_movie );
+				    CommonManager.Instance.MoveFromX( button_movie, 1000f, 0.5f, 1f );
 				    button_movie.transform.FindChild( "Text" ).GetComponent<Text>().text = "LvUP";
 
                 }
@@ -540,24 +540,24 @@ public class ResultGUI : MonoBehaviour {
 		}
 
         // Runs even when present is 0; the button is inactive then, so nothing shows.
-        SingletonMonoBehaviour<CommonManager>.Instance.ScaleLoop( button_present, 1.1f );
+        CommonManager.Instance.ScaleLoop( button_present, 1.1f );
 
         StartCoroutine( LevelUp( is_best, play_count ) );
 
-		SingletonMonoBehaviour<SoundManager>.Instance.PlayBGM( 2 );
+		SoundManager.Instance.PlayBGM( 2 );
 	}
 
     //レベルアップ
     private void UpdateLevel() {
 			
-        int chara_exp = SingletonMonoBehaviour<DataBaseManager>.Instance.getCharaExp( chara_no );
-		float level = SingletonMonoBehaviour<CommonManager>.Instance.getLevel( chara_exp );
+        int chara_exp = DataBaseManager.Instance.getCharaExp( chara_no );
+		float level = CommonManager.Instance.getLevel( chara_exp );
         int local_level = ( int )level;
         if( local_level >= 50 ) {
-            SingletonMonoBehaviour<CommonManager>.Instance.setBarPercent( transform_exp, 240, 1.0f );
+            CommonManager.Instance.setBarPercent( transform_exp, 240, 1.0f );
             text_level.text = "Lv.MAX";
         }else {
-		    SingletonMonoBehaviour<CommonManager>.Instance.setBarPercent( transform_exp, 240, level - local_level );
+		    CommonManager.Instance.setBarPercent( transform_exp, 240, level - local_level );
 		    text_level.text = "Lv." + local_level.ToString();
         }
 	}
@@ -567,39 +567,39 @@ public class ResultGUI : MonoBehaviour {
         UpdateLevel();
         yield return new WaitForSeconds( 0.4f );
 
-		SingletonMonoBehaviour<CommonManager>.Instance.MoveFromToX( image_line, 1200, 0f, 0.3f );
+		CommonManager.Instance.MoveFromToX( image_line, 1200, 0f, 0.3f );
         
-        SingletonMonoBehaviour<CommonManager>.Instance.ScaleFromTo( button_review, 0f, 1f, 0.2f, 0.5f );
-        SingletonMonoBehaviour<CommonManager>.Instance.ScaleFromTo( button_ranking, 0f, 1f, 0.2f, 0.6f );
-        SingletonMonoBehaviour<CommonManager>.Instance.ScaleFromTo( button_twitter, 0f, 1f, 0.2f, 0.7f );
-		SingletonMonoBehaviour<CommonManager>.Instance.ScaleFromTo( button_title, 0f, 1f, 0.2f, 0.8f );
-		SingletonMonoBehaviour<CommonManager>.Instance.ScaleFromTo( button_retry, 0f, 1f, 0.2f, 0.8f );
+        CommonManager.Instance.ScaleFromTo( button_review, 0f, 1f, 0.2f, 0.5f );
+        CommonManager.Instance.ScaleFromTo( button_ranking, 0f, 1f, 0.2f, 0.6f );
+        CommonManager.Instance.ScaleFromTo( button_twitter, 0f, 1f, 0.2f, 0.7f );
+		CommonManager.Instance.ScaleFromTo( button_title, 0f, 1f, 0.2f, 0.8f );
+		CommonManager.Instance.ScaleFromTo( button_retry, 0f, 1f, 0.2f, 0.8f );
 		
         //レビュー表示
-        if( is_best && play_count > 5 && SingletonMonoBehaviour<DataBaseManager>.Instance.getData( "REVIEW" ) == 0 ) {
+        if( is_best && play_count > 5 && DataBaseManager.Instance.getData( "REVIEW" ) == 0 ) {
             is_review = true;
             
             image_review.SetActive( true );
-            SingletonMonoBehaviour<CommonManager>.Instance.MoveToY( image_review, -100f, 0.5f, 0f, 0 );
+            CommonManager.Instance.MoveToY( image_review, -100f, 0.5f, 0f, 0 );
             
-            SingletonMonoBehaviour<CommonManager>.Instance.RotateLoop( image_review_chara, false );
-            SingletonMonoBehaviour<CommonManager>.Instance.RotateLoop( image_review_chara2, true );
-		    SingletonMonoBehaviour<CommonManager>.Instance.ScaleFromTo( image_setumei1, 0f, 1f, 0.4f, 0.5f );
-		    SingletonMonoBehaviour<CommonManager>.Instance.ScaleFromTo( image_setumei2, 0f, 1f, 0.4f, 1.5f );
+            CommonManager.Instance.RotateLoop( image_review_chara, false );
+            CommonManager.Instance.RotateLoop( image_review_chara2, true );
+		    CommonManager.Instance.ScaleFromTo( image_setumei1, 0f, 1f, 0.4f, 0.5f );
+		    CommonManager.Instance.ScaleFromTo( image_setumei2, 0f, 1f, 0.4f, 1.5f );
 
             // Waits until one of the three review buttons calls InputOk.
-            yield return StartCoroutine( SingletonMonoBehaviour<CommonManager>.Instance.WaitInputOk() );
+            yield return StartCoroutine( CommonManager.Instance.WaitInputOk() );
 
-            SingletonMonoBehaviour<CommonManager>.Instance.MoveToY( image_review, 1920f, 0.5f, 0f, 2 );
+            CommonManager.Instance.MoveToY( image_review, 1920f, 0.5f, 0f, 2 );
         }else {
             // Interstitials alternate every three plays: AdMob at 6, 12, 18 and ADFURIKUN at 3, 9,
             // 15.
             if( play_count % 6 == 0 ) {
                 yield return new WaitForSeconds( 0.8f );
-                SingletonMonoBehaviour<AdmobManager>.Instance.ShowInterstitialAd();
+                AdmobManager.Instance.ShowInterstitialAd();
             }else if( ( play_count - 3 ) % 6 == 0 ) {
                 yield return new WaitForSeconds( 0.8f );
-                SingletonMonoBehaviour<AdfuriManager>.Instance.ShowInterstitial();
+                AdfuriManager.Instance.ShowInterstitial();
             }
         }
 	}
@@ -613,14 +613,14 @@ public class ResultGUI : MonoBehaviour {
 	void Update () {
 
 		// A zero lockout still honors any lockout already running from another button.
-		if( SingletonMonoBehaviour<CommonManager>.Instance.IsButton( 0f ) ) return;
+		if( CommonManager.Instance.IsButton( 0f ) ) return;
 
 		// タップ処理
 		for( int i = 0; i < Input.touchCount; i ++ ) {
 			if( Input.touches[i].phase == TouchPhase.Began ) {
 				float touch_x = Input.touches[i].position.x;
 				float touch_y = Input.touches[i].position.y;
-				Collider2D touch = SingletonMonoBehaviour<CommonManager>.Instance.getTouchCollider2D( touch_x, touch_y );
+				Collider2D touch = CommonManager.Instance.getTouchCollider2D( touch_x, touch_y );
 				if( touch == null ) {
 					//何もタッチしていない
 					Debug.Log( "null" );
@@ -629,11 +629,11 @@ public class ResultGUI : MonoBehaviour {
 					if( touch.tag == "Player" ) {
 
 						// Limits character taps to one reaction per second.
-						if( SingletonMonoBehaviour<CommonManager>.Instance.IsButton( 1 ) ) return;
+						if( CommonManager.Instance.IsButton( 1 ) ) return;
 
-						SingletonMonoBehaviour<CommonManager>.Instance.Jump( image_chara );
-						SingletonMonoBehaviour<SoundManager>.Instance.PlaySE( 3 );
-						SingletonMonoBehaviour<CommonManager>.Instance.GetPrefab( "Prefab/effect_sing", new Vector2( image_chara.transform.position.x, image_chara.transform.position.y + 0.5f ), 3f );
+						CommonManager.Instance.Jump( image_chara );
+						SoundManager.Instance.PlaySE( 3 );
+						CommonManager.Instance.GetPrefab( "Prefab/effect_sing", new Vector2( image_chara.transform.position.x, image_chara.transform.position.y + 0.5f ), 3f );
 
 					}
 				}

@@ -110,7 +110,7 @@ public class SoundManager : SingletonMonoBehaviour<SoundManager>
   void Awake () {
     Debug.Log("soundmanager");
     //シーンを跨いでも破棄しない
-    if (this != SingletonMonoBehaviour<SoundManager>.Instance)
+    if (this != SoundManager.Instance)
     {
       //自分以外のインスタンスが存在したら
       Destroy(this);

@@ -23,7 +23,7 @@ public class TextManager : SingletonMonoBehaviour<TextManager>
 
 	// Use this for initialization
 	void Awake () {
-    if (this != SingletonMonoBehaviour<TextManager>.Instance) {
+    if (this != TextManager.Instance) {
       Destroy(this);
       return;
     }
@@ -40,7 +40,7 @@ public class TextManager : SingletonMonoBehaviour<TextManager>
   // テキストを表示する
   public void setText(Vector2 pos, string jap_text, int font_size, Color color, bool out_line, eTextType type) {
 
-    GameObject text_object = SingletonMonoBehaviour<CommonManager>.Instance.GetPrefab("Prefab/Text", pos, 3f);
+    GameObject text_object = CommonManager.Instance.GetPrefab("Prefab/Text", pos, 3f);
     text_object.transform.localScale = Vector2.one;
     // Parenting with worldPositionStays false keeps the unit local scale set above; the text is
     // then placed at pos in world space.
@@ -64,7 +64,7 @@ public class TextManager : SingletonMonoBehaviour<TextManager>
     switch(type) {
       case eTextType.TYPE_UP:
         {
-          SingletonMonoBehaviour<CommonManager>.Instance.ScaleFromTo(text_object, 0.5f, 1f, 0.5f, 0f);
+          CommonManager.Instance.ScaleFromTo(text_object, 0.5f, 1f, 0.5f, 0f);
           // Target height is read after positioning, so for pos.y 1 the text rises to 1.7 over 0.7
           // seconds, then shrinks to zero within 0.03 seconds.
           iTween.MoveTo(text_object, iTween.Hash("y", text_object.transform.position.y + 0.7f, "time", 0.7f));
@@ -73,7 +73,7 @@ public class TextManager : SingletonMonoBehaviour<TextManager>
         break;
       case eTextType.TYPE_UP2:
         {
-          SingletonMonoBehaviour<CommonManager>.Instance.ScaleFromTo(text_object, 0.5f, 1f, 0.5f, 0f);
+          CommonManager.Instance.ScaleFromTo(text_object, 0.5f, 1f, 0.5f, 0f);
           iTween.MoveTo(text_object, iTween.Hash("y", text_object.transform.position.y + 0.7f, "time", 0.6f));
           // After rising for 0.6 seconds the text flies to world point (2.3, 4.5) over 0.2
           // seconds, and the shrink at 0.7 seconds happens mid-flight.

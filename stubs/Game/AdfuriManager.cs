@@ -12,7 +12,7 @@ public class AdfuriManager : SingletonMonoBehaviour<AdfuriManager>
 
     void Awake()
     {
-        if (this != SingletonMonoBehaviour<AdfuriManager>.Instance)
+        if (this != AdfuriManager.Instance)
         {
             Destroy(this);
             return;

@@ -8,7 +8,7 @@ public class AdmobManager : SingletonMonoBehaviour<AdmobManager>
 {
     void Awake()
     {
-        if (this != SingletonMonoBehaviour<AdmobManager>.Instance)
+        if (this != AdmobManager.Instance)
         {
             Destroy(this);
             return;

@@ -37,7 +37,7 @@ public class RankingManager : SingletonMonoBehaviour<RankingManager>
 
     void Awake()
     {
-        if (this != SingletonMonoBehaviour<RankingManager>.Instance)
+        if (this != RankingManager.Instance)
         {
             Destroy(this);
             return;
