@@ -128,7 +128,7 @@ public class CollectGUI : MonoBehaviour
         {
             return;
         }
-        SoundManager.Instance.PlaySE(6);
+        SoundManager.Instance.PlaySE(SoundManager.TYPE_SE_CLOSE);
         CommonManager.Instance.ScaleButton(button_title, 0.2f);
         StartCoroutine(Title());
     }
@@ -166,7 +166,7 @@ public class CollectGUI : MonoBehaviour
         {
             return;
         }
-        SoundManager.Instance.PlaySE(6);
+        SoundManager.Instance.PlaySE(SoundManager.TYPE_SE_CLOSE);
         CommonManager.Instance.ScaleDown(chara_window, 0.1f, 0);
         is_open = false;
     }
@@ -196,7 +196,7 @@ public class CollectGUI : MonoBehaviour
             WindowLoad();
             CommonManager.Instance.GetPrefab("Prefab/effect_select", Vector2.zero, 2);
         }
-        SoundManager.Instance.PlaySE(3);
+        SoundManager.Instance.PlaySE(SoundManager.TYPE_SE_GET);
         // The choice is saved only after the on-screen markers are updated.
         DataBaseManager.Instance.setData("NO", database_no);
     }
@@ -235,7 +235,7 @@ public class CollectGUI : MonoBehaviour
         {
             return;
         }
-        SoundManager.Instance.PlaySE(11);
+        SoundManager.Instance.PlaySE(SoundManager.TYPE_SE_BUTTON2);
         CommonManager.Instance.ScaleButton(button_next, 0.2f);
         // No bounds check on i + 1: this relies on the next button being hidden while the last
         // owned character is shown.
@@ -257,7 +257,7 @@ public class CollectGUI : MonoBehaviour
             return;
         }
         CommonManager.Instance.ScaleButton(button_prev, 0.2f);
-        SoundManager.Instance.PlaySE(11);
+        SoundManager.Instance.PlaySE(SoundManager.TYPE_SE_BUTTON2);
         // Stops at i > 0 so i - 1 stays in range; at the first entry select_no is left unchanged.
         for (int i = no_list.Count - 1; i > 0; i--)
         {
@@ -364,7 +364,7 @@ public class CollectGUI : MonoBehaviour
                         }
                         else
                         {
-                            SoundManager.Instance.PlaySE(7);
+                            SoundManager.Instance.PlaySE(SoundManager.TYPE_SE_BUTTON);
                             // The window must be active and filled before it scales up from 0.
                             chara_window.SetActive(true);
                             WindowLoad();

@@ -80,7 +80,7 @@ public class PlayGUI : MonoBehaviour
         {
             return;
         }
-        SoundManager.Instance.PlaySE(7);
+        SoundManager.Instance.PlaySE(SoundManager.TYPE_SE_BUTTON);
 
         FadeManager.Instance.LoadLevel("play", 0.2f);
     }
@@ -91,7 +91,7 @@ public class PlayGUI : MonoBehaviour
         {
             return;
         }
-        SoundManager.Instance.PlaySE(6);
+        SoundManager.Instance.PlaySE(SoundManager.TYPE_SE_CLOSE);
         FadeManager.Instance.LoadLevel("title", 0.2f);
     }
 
@@ -123,14 +123,14 @@ public class PlayGUI : MonoBehaviour
             }
             game_type = eGameType.TYPE_STOP;
             button_stop.GetComponent<Image>().sprite = Resources.Load<Sprite>("Image/Buttons_Next");
-            SoundManager.Instance.PlaySE(6);
-            SoundManager.Instance.PlayVoice(8);
+            SoundManager.Instance.PlaySE(SoundManager.TYPE_SE_CLOSE);
+            SoundManager.Instance.PlayVoice(SoundManager.TYPE_VOICE_OYASUMI);
         }
         else if (game_type == eGameType.TYPE_STOP)
         {
             game_type = eGameType.TYPE_PLAY;
             button_stop.GetComponent<Image>().sprite = Resources.Load<Sprite>("Image/Buttons_Pause");
-            SoundManager.Instance.PlaySE(7);
+            SoundManager.Instance.PlaySE(SoundManager.TYPE_SE_BUTTON);
             for (int i = 0; i < MAX_CHARA_COUNT; ++i)
             {
                 if (chara_list[i].getType() != 0)
@@ -147,7 +147,7 @@ public class PlayGUI : MonoBehaviour
         {
             return;
         }
-        SoundManager.Instance.PlaySE(7);
+        SoundManager.Instance.PlaySE(SoundManager.TYPE_SE_BUTTON);
         CommonManager.Instance.InputOk();
     }
 
@@ -316,7 +316,7 @@ public class PlayGUI : MonoBehaviour
         text_end.text = count_max.ToString();
         yield return null;
         CommonManager.Instance.RotateLoop(image_player, false);
-        SoundManager.Instance.PlaySE(8);
+        SoundManager.Instance.PlaySE(SoundManager.TYPE_SE_FON);
         count = START_COUNT;
         miss_time = 0;
         for (int i = 0; i < 5; ++i)
@@ -346,10 +346,10 @@ public class PlayGUI : MonoBehaviour
         // The first tap of the game is worth the full limit.
         score_time = score_limit_time;
 
-        SoundManager.Instance.PlayBGM(0);
+        SoundManager.Instance.PlayBGM(SoundManager.TYPE_BGM_PLAY);
         button_title.SetActive(true);
         button_retry.SetActive(true);
-        SoundManager.Instance.PlayVoice(13);
+        SoundManager.Instance.PlayVoice(SoundManager.TYPE_VOICE_GO);
     }
 
     void NextCount()
@@ -430,29 +430,29 @@ public class PlayGUI : MonoBehaviour
             {
                 word = "<size=50>Perfect!</size>\n";
                 color = new Color(0.9f, 0.6f, 0.2f);
-                SoundManager.Instance.PlaySE(23);
+                SoundManager.Instance.PlaySE(SoundManager.TYPE_SE_TAP5);
             }
             else if (score_limit_time * 0.9f < val)
             {
                 word = "<size=50>Excellent!</size>\n";
                 color = new Color(0.4f, 0.7f, 0.8f);
-                SoundManager.Instance.PlaySE(22);
+                SoundManager.Instance.PlaySE(SoundManager.TYPE_SE_TAP4);
             }
             else if (score_limit_time * 0.8f < val)
             {
                 word = "<size=50>Great!</size>\n";
                 color = new Color(0.7f, 0.5f, 0.7f);
-                SoundManager.Instance.PlaySE(21);
+                SoundManager.Instance.PlaySE(SoundManager.TYPE_SE_TAP3);
             }
             else if (score_limit_time * 0.6f < val)
             {
                 word = "<size=50>Good</size>\n";
                 color = new Color(0.2f, 0.7f, 0.2f);
-                SoundManager.Instance.PlaySE(20);
+                SoundManager.Instance.PlaySE(SoundManager.TYPE_SE_TAP2);
             }
             else
             {
-                SoundManager.Instance.PlaySE(19);
+                SoundManager.Instance.PlaySE(SoundManager.TYPE_SE_TAP);
             }
 
             TextManager.Instance.setText(new Vector2(score_x, score_y), word +val.ToString("0"), 80, color, true, TextManager.eTextType.TYPE_UP);
@@ -476,7 +476,7 @@ public class PlayGUI : MonoBehaviour
         {
             TextManager.Instance.setText(new Vector2(score_x, score_y), "<size=50>Bonus</size>\n" + "+" + val.ToString("0"), 80, new Color(1,0.5f,0.5f), true, TextManager.eTextType.TYPE_UP2);
             StartCoroutine(ScoreCoroutine(val, type));
-            SoundManager.Instance.PlaySE(10);
+            SoundManager.Instance.PlaySE(SoundManager.TYPE_SE_APP);
             if (type == -1)
             {
                 GameObject ins = CommonManager.Instance.GetPrefab("Prefab/Recovery Cure", new Vector2(2, 4.5f), 2f);
@@ -506,8 +506,8 @@ public class PlayGUI : MonoBehaviour
             }
             float score_y = y + Random.Range(0, 0.5f);
             TextManager.Instance.setText(new Vector2(score_x, score_y), "<size=50>Bonus</size>\n" + val.ToString("0"), 80, Color.yellow, false, TextManager.eTextType.TYPE_UP);
-            SoundManager.Instance.PlaySE(15);
-            SoundManager.Instance.PlaySE(25);
+            SoundManager.Instance.PlaySE(SoundManager.TYPE_SE_CHARA_BONUS2);
+            SoundManager.Instance.PlaySE(SoundManager.TYPE_SE_CHARA_BONUS3);
         }
         // Negative types are added before the 0.7 s wait and the rest after it. A negative bonus
         // given at game over is therefore counted before GameOver reads score 0.1 s later.
@@ -520,7 +520,7 @@ public class PlayGUI : MonoBehaviour
         {
             score += val;
         }
-        SoundManager.Instance.PlaySE(1);
+        SoundManager.Instance.PlaySE(SoundManager.TYPE_SE_SCORE);
         CommonManager.Instance.ScaleFromTo(text_score.gameObject, 0.8f, 1.0f, 0.2f, 0);
         text_score.text = score.ToString();
     }
@@ -538,14 +538,14 @@ public class PlayGUI : MonoBehaviour
                     CommonManager.Instance.Shake(Camera.main.gameObject, 0.2f, 0.4f);
                     UpdateBar(GAUGE_MISS);
                     CommonManager.Instance.GetPrefab("Prefab/effect_miss", new Vector2(obj.transform.position.x, obj.transform.position.y + 0.5f), 2f);
-                    SoundManager.Instance.PlaySE(2);
+                    SoundManager.Instance.PlaySE(SoundManager.TYPE_SE_MISS);
                 }
                 break;
 
             case -1:
                 CommonManager.Instance.GetPrefab("Prefab/effect_ray", new Vector2(obj.transform.position.x, obj.transform.position.y + 0.5f), 2f);
                 CommonManager.Instance.GetPrefab("Prefab/effect_chara", new Vector2(obj.transform.position.x, obj.transform.position.y + 0.5f), 2f);
-                SoundManager.Instance.PlaySE(13);
+                SoundManager.Instance.PlaySE(SoundManager.TYPE_SE_CHARA_BONUS);
                 StartCoroutine(MoveOmikuji(obj));
                 UpdateBar(GAUGE_CHARA_HEAL);
                 miss_time = 0;
@@ -670,11 +670,11 @@ public class PlayGUI : MonoBehaviour
         // that.
         if (present >= 100)
         {
-            SoundManager.Instance.PlaySE(3);
+            SoundManager.Instance.PlaySE(SoundManager.TYPE_SE_GET);
         }
         else
         {
-            SoundManager.Instance.PlaySE(12);
+            SoundManager.Instance.PlaySE(SoundManager.TYPE_SE_OMIKUJI);
             is_present = false;
         }
         CommonManager.Instance.ScaleTo(ins, 0.5f, 0.1f, 0);
@@ -701,8 +701,8 @@ public class PlayGUI : MonoBehaviour
             text_level.text = "Lv." + ((int)new_level).ToString();
             level = (int)new_level;
 
-            SoundManager.Instance.PlaySE(3);
-            SoundManager.Instance.PlayVoice(7);
+            SoundManager.Instance.PlaySE(SoundManager.TYPE_SE_GET);
+            SoundManager.Instance.PlayVoice(SoundManager.TYPE_VOICE_LEVELUP);
 
             CommonManager.Instance.GetPrefab("Prefab/effect_levelup2", new Vector2(image_player.transform.position.x, image_player.transform.position.y + 0.5f), 2f);
         }
@@ -751,7 +751,7 @@ public class PlayGUI : MonoBehaviour
                 slider_script.value += 0.12f + 0.12f*per;
                 GameObject one_heal_ins = CommonManager.Instance.GetPrefab("Prefab/effect_one_heal",new Vector2(-2.2f + slider_script.value * 4.8f, 2.1f), 2);
                 GameObject heal_ins = CommonManager.Instance.GetPrefab("Prefab/effect_heal", new Vector2(-2.2f + slider_script.value * 4.8f, 2.1f), 2);
-                SoundManager.Instance.PlaySE(27);
+                SoundManager.Instance.PlaySE(SoundManager.TYPE_SE_HEAL);
                 break;
             case GAUGE_MISS:
                 // A miss removes 0.7 at once, so a gauge at or below 0.7 ends the game right here.
@@ -779,7 +779,7 @@ public class PlayGUI : MonoBehaviour
     IEnumerator CutIn()
     {
         image_cutin.transform.SetAsLastSibling();
-        SoundManager.Instance.PlayVoice(1);
+        SoundManager.Instance.PlayVoice(SoundManager.TYPE_VOICE_READY);
         CommonManager.Instance.ScaleFromTo(GameObject.Find("TextReady"), 0.5f, 1, 0.5f, 0.1f);
         // Charas numbered above 61 get a different cut-in image offset.
         if (CommonManager.Instance.getCharaNo() > 61)
@@ -815,11 +815,11 @@ public class PlayGUI : MonoBehaviour
         if (miss_time > 0.9f)
         {
             text_timeup.GetComponent<Text>().text = "そこまで！";
-            SoundManager.Instance.PlayVoice(4);
+            SoundManager.Instance.PlayVoice(SoundManager.TYPE_VOICE_SOKOMADE);
         }
         else
         {
-            SoundManager.Instance.PlayVoice(3);
+            SoundManager.Instance.PlayVoice(SoundManager.TYPE_VOICE_TIMEUP);
         }
 
         CommonManager.Instance.MoveRightToLeft(text_timeup,3, 0);
@@ -944,7 +944,7 @@ public class PlayGUI : MonoBehaviour
                 int bonus = chara.GetComponent<PlayerScript>().getLevel(x,y);
                 if (bonus > 0)
                 {
-                    SoundManager.Instance.PlaySE(13);
+                    SoundManager.Instance.PlaySE(SoundManager.TYPE_SE_CHARA_BONUS);
                     AddScore((int)score_limit_time, chara.transform.position.x, chara.transform.position.y + 0.5f,bonus);
                     UpdateBar(GAUGE_CHARA_HEAL);
                     is_chara = false;

@@ -140,7 +140,7 @@ public class PlayerScript : MonoBehaviour {
 
         } else {
             //フリックしたが失敗なら元に戻る
-            SoundManager.Instance.PlaySE(6);
+            SoundManager.Instance.PlaySE(SoundManager.TYPE_SE_CLOSE);
             // On failure the card stays in play, but is_flick is already cleared, so a new
             // setPosition is needed before the next judgment.
             CommonManager.Instance.Shake(this.gameObject,0.1f,0.2f);

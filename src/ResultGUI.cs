@@ -53,7 +53,7 @@ public class ResultGUI : MonoBehaviour {
 		if ( is_get || is_review ) return;
         if( CommonManager.Instance.IsButton(0.2f) ) return;
 
-        SoundManager.Instance.PlaySE( 7 );
+        SoundManager.Instance.PlaySE( SoundManager.TYPE_SE_BUTTON );
         CommonManager.Instance.Review();
 	}
 
@@ -62,7 +62,7 @@ public class ResultGUI : MonoBehaviour {
         if( CommonManager.Instance.IsButton(0.2f) ) return;
         if ( is_get || is_review ) return;
 		
-        SoundManager.Instance.PlaySE( 7 );
+        SoundManager.Instance.PlaySE( SoundManager.TYPE_SE_BUTTON );
         RankingManager.Instance.ShowRanking();
 	}
 
@@ -70,7 +70,7 @@ public class ResultGUI : MonoBehaviour {
 
         if( CommonManager.Instance.IsButton(0.2f) ) return;
 		
-        SoundManager.Instance.PlaySE( 7 );
+        SoundManager.Instance.PlaySE( SoundManager.TYPE_SE_BUTTON );
         
         FadeManager.Instance.LoadLevel( "play", 0.2f );
 	}
@@ -79,7 +79,7 @@ public class ResultGUI : MonoBehaviour {
 
         if( CommonManager.Instance.IsButton(0.2f) ) return;
 
-        SoundManager.Instance.PlaySE( 6 );
+        SoundManager.Instance.PlaySE( SoundManager.TYPE_SE_CLOSE );
 		FadeManager.Instance.LoadLevel( "title", 0.2f );
 	}
 
@@ -136,8 +136,8 @@ public class ResultGUI : MonoBehaviour {
 				if( level == -1 ) {
 				}else if( level < 50 ) {
 					DataBaseManager.Instance.setCharaLevel( CommonManager.Instance.getCharaNo(), ( int )level + 1 );
-					SoundManager.Instance.PlayVoice( 7, 0.3f );
-					SoundManager.Instance.PlaySE( 3 );
+					SoundManager.Instance.PlayVoice( SoundManager.TYPE_VOICE_LEVELUP, 0.3f );
+					SoundManager.Instance.PlaySE( SoundManager.TYPE_SE_GET );
 					CommonManager.Instance.GetPrefab( "Prefab/effect_levelup", new Vector2( image_chara.transform.position.x, image_chara.transform.position.y + 0.5f ), 2f );
 					CommonManager.Instance.GetPrefab( "Prefab/effect_sing", new Vector2( image_chara.transform.position.x, image_chara.transform.position.y + 0.5f ), 3f );
 					CommonManager.Instance.Jump( image_chara );
@@ -162,7 +162,7 @@ public class ResultGUI : MonoBehaviour {
 				button_movie.SetActive( false );
 				image_movie_prev.SetActive( false );
 
-				SoundManager.Instance.PlaySE( 4 );
+				SoundManager.Instance.PlaySE( SoundManager.TYPE_SE_PRESENT );
 			}
 
 			break;
@@ -196,7 +196,7 @@ public class ResultGUI : MonoBehaviour {
 		
 		button_twitter_plus.SetActive( false );
 
-		SoundManager.Instance.PlaySE( 4 );
+		SoundManager.Instance.PlaySE( SoundManager.TYPE_SE_PRESENT );
 		CommonManager.Instance.Twitter( -1 );
 
 	}
@@ -216,7 +216,7 @@ public class ResultGUI : MonoBehaviour {
 
 	private IEnumerator Present() {
 
-		SoundManager.Instance.PlaySE( 8 );
+		SoundManager.Instance.PlaySE( SoundManager.TYPE_SE_FON );
 		button_present.SetActive( false );
 		image_present.SetActive( true );
 
@@ -224,14 +224,14 @@ public class ResultGUI : MonoBehaviour {
 		yield return new WaitForSeconds( 0.2f );
 
 		CommonManager.Instance.GetPrefab( "Prefab/effect_bat", image_present.transform.position, 3f );
-		SoundManager.Instance.PlaySE( 24 );
+		SoundManager.Instance.PlaySE( SoundManager.TYPE_SE_BAT );
 		yield return new WaitForSeconds( 0.6f );
 
 		CommonManager.Instance.Shake( image_present, 0.1f, 1f );
 		yield return new WaitForSeconds( 1f );
 		CommonManager.Instance.RotateZ( image_present, 0f, 360 * 3, 0.6f );
 		CommonManager.Instance.GetPrefab( "Prefab/effect_charge", image_present.transform.position, 2f );
-		SoundManager.Instance.PlaySE( 26 );
+		SoundManager.Instance.PlaySE( SoundManager.TYPE_SE_CHARGE );
 		yield return new WaitForSeconds( 0.3f );
 		CommonManager.Instance.ScaleDown( image_present, 0.5f, 0f );
 
@@ -256,7 +256,7 @@ public class ResultGUI : MonoBehaviour {
 			// The database write happens before this wait, so leaving the scene mid-animation
 			// still keeps the gift.
 			yield return new WaitForSeconds( 0.8f );
-			SoundManager.Instance.PlaySE( 3 );
+			SoundManager.Instance.PlaySE( SoundManager.TYPE_SE_GET );
 			CommonManager.Instance.ScaleFromTo( image_present, 0f, 1f, 0.5f );
 			CommonManager.Instance.RotateY( image_present, 180f, 0f, 0.3f );
 			CommonManager.Instance.SetActive( GameObject.Find( "ImageUra" ), false, 0.15f );
@@ -276,20 +276,20 @@ public class ResultGUI : MonoBehaviour {
 			// raised above.
 			if( level == -1 ) {
 				
-				SoundManager.Instance.PlaySE( 9 );
+				SoundManager.Instance.PlaySE( SoundManager.TYPE_SE_GET_NEW );
 				if( get_no > 61 ) {
 					text_new.text = "レア！";
-					SoundManager.Instance.PlayVoice( 2 );
+					SoundManager.Instance.PlayVoice( SoundManager.TYPE_VOICE_RARE_GET );
 				}else {
 					text_new.text = "NEW!";
-					SoundManager.Instance.PlayVoice( 9 );
+					SoundManager.Instance.PlayVoice( SoundManager.TYPE_VOICE_CHARA_GET );
 				}
 			}else {
 				if( level < 50 ) {
 					level ++;
 					text_new.color = new Color( 0.6f, 0.6f, 1f );
 					text_new.text = "Lv." + ( int )level;
-					SoundManager.Instance.PlayVoice( 7, 0.3f );
+					SoundManager.Instance.PlayVoice( SoundManager.TYPE_VOICE_LEVELUP, 0.3f );
 					yield return new WaitForSeconds( 0.1f );
 					CommonManager.Instance.GetPrefab( "Prefab/effect_levelup", image_present.transform.position, 2f );
 				}else {
@@ -304,8 +304,8 @@ public class ResultGUI : MonoBehaviour {
 		}else {
 			yield return new WaitForSeconds( 0.8f );
 			image_present.SetActive( false );
-			SoundManager.Instance.PlaySE( 2 );
-			SoundManager.Instance.PlaySE( 14 );
+			SoundManager.Instance.PlaySE( SoundManager.TYPE_SE_MISS );
+			SoundManager.Instance.PlaySE( SoundManager.TYPE_SE_NOGET );
 			CommonManager.Instance.GetPrefab( "Prefab/effect_noget", image_charactor.transform.position, 3f );
 		}
 	}
@@ -313,7 +313,7 @@ public class ResultGUI : MonoBehaviour {
 	public void OnClosePresent() {
 		if( CommonManager.Instance.IsButton(0.2f) ) return;
 
-		SoundManager.Instance.PlaySE( 6 );
+		SoundManager.Instance.PlaySE( SoundManager.TYPE_SE_CLOSE );
 		
 		// Clearing get_no makes a share after closing pass 0, the same as the plain share button.
 		get_no = 0;
@@ -326,7 +326,7 @@ public class ResultGUI : MonoBehaviour {
         if ( CommonManager.Instance.IsButton(0.2f) ) return;
 
         is_review = false;
-        SoundManager.Instance.PlaySE( 7 );
+        SoundManager.Instance.PlaySE( SoundManager.TYPE_SE_BUTTON );
         CommonManager.Instance.InputOk();
 
         CommonManager.Instance.Review();
@@ -336,7 +336,7 @@ public class ResultGUI : MonoBehaviour {
         if ( CommonManager.Instance.IsButton(0.2f) ) return;
 
         is_review = false;
-        SoundManager.Instance.PlaySE( 6 );
+        SoundManager.Instance.PlaySE( SoundManager.TYPE_SE_CLOSE );
         CommonManager.Instance.InputOk();
         
         // Declining for good stores REVIEW = 1, which LevelUp checks so the prompt is never shown
@@ -348,7 +348,7 @@ public class ResultGUI : MonoBehaviour {
         if ( CommonManager.Instance.IsButton(0.2f) ) return;
 
         is_review = false;
-        SoundManager.Instance.PlaySE( 6 );
+        SoundManager.Instance.PlaySE( SoundManager.TYPE_SE_CLOSE );
         CommonManager.Instance.InputOk();
     }
 
@@ -394,9 +394,9 @@ public class ResultGUI : MonoBehaviour {
 
             DataBaseManager.Instance.setData( "BEST", score );
             
-            SoundManager.Instance.PlayVoice( 6 );
+            SoundManager.Instance.PlayVoice( SoundManager.TYPE_VOICE_BEST );
 		}else {
-			SoundManager.Instance.PlayVoice( 5 );
+			SoundManager.Instance.PlayVoice( SoundManager.TYPE_VOICE_RESULT );
 		}
         
 		text_score = GameObject.Find( "TextScore" ).GetComponent<Text>();
@@ -544,7 +544,7 @@ public class ResultGUI : MonoBehaviour {
 
         StartCoroutine( LevelUp( is_best, play_count ) );
 
-		SoundManager.Instance.PlayBGM( 2 );
+		SoundManager.Instance.PlayBGM( SoundManager.TYPE_BGM_RESULT );
 	}
 
     //レベルアップ
@@ -632,7 +632,7 @@ public class ResultGUI : MonoBehaviour {
 						if( CommonManager.Instance.IsButton( 1 ) ) return;
 
 						CommonManager.Instance.Jump( image_chara );
-						SoundManager.Instance.PlaySE( 3 );
+						SoundManager.Instance.PlaySE( SoundManager.TYPE_SE_GET );
 						CommonManager.Instance.GetPrefab( "Prefab/effect_sing", new Vector2( image_chara.transform.position.x, image_chara.transform.position.y + 0.5f ), 3f );
 
 					}

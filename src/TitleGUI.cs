@@ -48,7 +48,7 @@ public class TitleGUI : MonoBehaviour
 	{
 		if (CommonManager.Instance.IsButton(0.2f))
 			return;
-		SoundManager.Instance.PlaySE(7);
+		SoundManager.Instance.PlaySE(SoundManager.TYPE_SE_BUTTON);
 		CommonManager.Instance.Twitter(-3);
 	}
 	
@@ -56,7 +56,7 @@ public class TitleGUI : MonoBehaviour
 	{
 		if (CommonManager.Instance.IsButton(0.2f))
 			return;
-		SoundManager.Instance.PlaySE(7);
+		SoundManager.Instance.PlaySE(SoundManager.TYPE_SE_BUTTON);
 		CommonManager.Instance.Twitter(get_no);
 	}
 
@@ -64,7 +64,7 @@ public class TitleGUI : MonoBehaviour
 	{
 		if (CommonManager.Instance.IsButton(0.2f))
 			return;
-		SoundManager.Instance.PlaySE(7);
+		SoundManager.Instance.PlaySE(SoundManager.TYPE_SE_BUTTON);
 		CommonManager.Instance.Review();
 	}
 
@@ -72,7 +72,7 @@ public class TitleGUI : MonoBehaviour
 	{
 		if (CommonManager.Instance.IsButton(0.2f))
 			return;
-		SoundManager.Instance.PlaySE(7);
+		SoundManager.Instance.PlaySE(SoundManager.TYPE_SE_BUTTON);
 		RankingManager.Instance.ShowRanking();
 	}
 
@@ -80,7 +80,7 @@ public class TitleGUI : MonoBehaviour
 	{
 		if (CommonManager.Instance.IsButton(0.5f))
 			return;
-		SoundManager.Instance.PlaySE(5);
+		SoundManager.Instance.PlaySE(SoundManager.TYPE_SE_START);
 		int playCount = DataBaseManager.Instance.getData("PLAYCOUNT");
 		// On the first play, PLAYCOUNT is set and the tutorial opens first. Closing the tutorial
 		// then calls OnPlay again, and this time it takes the else branch.
@@ -146,7 +146,7 @@ public class TitleGUI : MonoBehaviour
 	{
 		if (CommonManager.Instance.IsButton(0.5f))
 			return;
-		SoundManager.Instance.PlaySE(5);
+		SoundManager.Instance.PlaySE(SoundManager.TYPE_SE_START);
 		CommonManager.Instance.ScaleTo(button_collect, 1.1f, 0.4f, 0.0f);
 		iTween.Stop(button_start);
 		CommonManager.Instance.ScaleDown(button_start, 0.4f, 0.0f);
@@ -167,7 +167,7 @@ public class TitleGUI : MonoBehaviour
 	{
 		if (CommonManager.Instance.IsButton(0.2f))
 			return;
-		SoundManager.Instance.PlaySE(7);
+		SoundManager.Instance.PlaySE(SoundManager.TYPE_SE_BUTTON);
 		CommonManager.Instance.ScaleButton(button_option, 0.2f);
 		CommonManager.Instance.MoveToX(group_title, 1200.0f, 0.5f, 0.0f, false);
 		// The dark overlay is tweened through UpdateAlpha, which iTween calls by name. Its alpha
@@ -180,7 +180,7 @@ public class TitleGUI : MonoBehaviour
 	{
 		if (CommonManager.Instance.IsButton(0.2f))
 			return;
-		SoundManager.Instance.PlaySE(6);
+		SoundManager.Instance.PlaySE(SoundManager.TYPE_SE_CLOSE);
 		CommonManager.Instance.ScaleButton(button_title, 0.2f);
 		CommonManager.Instance.MoveToX(group_title, 0.0f, 0.5f, 0.0f, false);
 		iTween.ValueTo(gameObject, iTween.Hash("from", 0.5f, "to", 0.0f, "time", 0.5f, "onUpdate", "UpdateAlpha"));
@@ -195,7 +195,7 @@ public class TitleGUI : MonoBehaviour
 		// to 0.5. Init reads the same flags back.
 		if (val == 0)
 		{
-			SoundManager.Instance.PlaySE(7);
+			SoundManager.Instance.PlaySE(SoundManager.TYPE_SE_BUTTON);
 			CommonManager.Instance.ScaleButton(button_se_on, 0.2f);
 			button_se_on.GetComponent<Image>().color = new Color(1.0f, 1.0f, 1.0f, 1.0f);
 			button_se_off.GetComponent<Image>().color = new Color(1.0f, 1.0f, 1.0f, 0.5f);
@@ -219,7 +219,7 @@ public class TitleGUI : MonoBehaviour
 			return;
 		if (val == 0)
 		{
-			SoundManager.Instance.PlaySE(7);
+			SoundManager.Instance.PlaySE(SoundManager.TYPE_SE_BUTTON);
 			CommonManager.Instance.ScaleButton(button_bgm_on, 0.2f);
 			button_bgm_on.GetComponent<Image>().color = new Color(1.0f, 1.0f, 1.0f, 1.0f);
 			button_bgm_off.GetComponent<Image>().color = new Color(1.0f, 1.0f, 1.0f, 0.5f);
@@ -227,7 +227,7 @@ public class TitleGUI : MonoBehaviour
 		}
 		else
 		{
-			SoundManager.Instance.PlaySE(6);
+			SoundManager.Instance.PlaySE(SoundManager.TYPE_SE_CLOSE);
 			CommonManager.Instance.ScaleButton(button_bgm_off, 0.2f);
 			button_bgm_off.GetComponent<Image>().color = new Color(1.0f, 1.0f, 1.0f, 1.0f);
 			button_bgm_on.GetComponent<Image>().color = new Color(1.0f, 1.0f, 1.0f, 0.5f);
@@ -248,7 +248,7 @@ public class TitleGUI : MonoBehaviour
 		}
 		DataBaseManager.Instance.setData("NAME", name);
 		RankingManager.Instance.ChangeName(name);
-		SoundManager.Instance.PlaySE(7);
+		SoundManager.Instance.PlaySE(SoundManager.TYPE_SE_BUTTON);
 	}
 
 	public void OnVoice(int val)
@@ -257,7 +257,7 @@ public class TitleGUI : MonoBehaviour
 			return;
 		if (val == 0)
 		{
-			SoundManager.Instance.PlaySE(7);
+			SoundManager.Instance.PlaySE(SoundManager.TYPE_SE_BUTTON);
 			CommonManager.Instance.ScaleButton(button_voice_on, 0.2f);
 			button_voice_on.GetComponent<Image>().color = new Color(1.0f, 1.0f, 1.0f, 1.0f);
 			button_voice_off.GetComponent<Image>().color = new Color(1.0f, 1.0f, 1.0f, 0.5f);
@@ -265,7 +265,7 @@ public class TitleGUI : MonoBehaviour
 		}
 		else
 		{
-			SoundManager.Instance.PlaySE(6);
+			SoundManager.Instance.PlaySE(SoundManager.TYPE_SE_CLOSE);
 			CommonManager.Instance.ScaleButton(button_voice_off, 0.2f);
 			button_voice_off.GetComponent<Image>().color = new Color(1.0f, 1.0f, 1.0f, 1.0f);
 			button_voice_on.GetComponent<Image>().color = new Color(1.0f, 1.0f, 1.0f, 0.5f);
@@ -301,7 +301,7 @@ public class TitleGUI : MonoBehaviour
 	{
 		if (CommonManager.Instance.IsButton(0.2f))
 			return;
-		SoundManager.Instance.PlaySE(6);
+		SoundManager.Instance.PlaySE(SoundManager.TYPE_SE_CLOSE);
 		CommonManager.Instance.MoveToY(image_present, 1920.0f, 0.5f, 0.0f, 2);
 		CommonManager.Instance.ScaleLoop(button_start, 1.05f);
 		is_get = false;
@@ -314,20 +314,20 @@ public class TitleGUI : MonoBehaviour
 		// integer, e.g. 20240101 < 20240102.
 		int today = int.Parse(DateTime.Now.ToString("yyyyMMdd"));
 		DataBaseManager.Instance.setData("PLAYDATE", today);
-		SoundManager.Instance.PlaySE(8);
+		SoundManager.Instance.PlaySE(SoundManager.TYPE_SE_FON);
 		// Hiding the present button keeps a second draw from starting in this scene.
 		button_present.SetActive(false);
 		image_present.SetActive(true);
 		CommonManager.Instance.ScaleFromTo(image_present, 0.0f, 0.5f, 0.5f, 0.0f);
 		yield return new WaitForSeconds(0.2f);
 		CommonManager.Instance.GetPrefab("Prefab/effect_bat", image_present.transform.position, 3.0f);
-		SoundManager.Instance.PlaySE(24);
+		SoundManager.Instance.PlaySE(SoundManager.TYPE_SE_BAT);
 		yield return new WaitForSeconds(0.6f);
 		CommonManager.Instance.Shake(image_present, 0.1f, 1.0f);
 		yield return new WaitForSeconds(1.0f);
 		CommonManager.Instance.RotateZ(image_present, 0, 1080, 0.6f);
 		CommonManager.Instance.GetPrefab("Prefab/effect_charge", image_present.transform.position, 2.0f);
-		SoundManager.Instance.PlaySE(26);
+		SoundManager.Instance.PlaySE(SoundManager.TYPE_SE_CHARGE);
 		yield return new WaitForSeconds(0.3f);
 		CommonManager.Instance.ScaleDown(image_present, 0.5f, 0.0f);
 		// Draws a number from GetRandomRange(1, 100). A draw above 61 is redrawn whenever
@@ -350,7 +350,7 @@ public class TitleGUI : MonoBehaviour
 		}
 		
 		yield return new WaitForSeconds(0.8f);
-		SoundManager.Instance.PlaySE(3);
+		SoundManager.Instance.PlaySE(SoundManager.TYPE_SE_GET);
 		CommonManager.Instance.ScaleFromTo(image_present, 0.0f, 1.0f, 0.5f, 0.0f);
 		CommonManager.Instance.RotateY(image_present, 180, 0.0f, 0.3f);
 		CommonManager.Instance.SetActive(GameObject.Find("ImageUra"), false, 0.15f);
@@ -367,16 +367,16 @@ public class TitleGUI : MonoBehaviour
 		// These branches repeat the tests on the level that was read before the database write.
 		// They pick the label and voice only and must stay in step with the write above.
 		if (chara_level == -1.0f) {
-			SoundManager.Instance.PlaySE(9);
+			SoundManager.Instance.PlaySE(SoundManager.TYPE_SE_GET_NEW);
 			//新規Lv1取得
 			if (get_no > 61) {
 					//レア
 					text_new.text = "レア！";
-					SoundManager.Instance.PlayVoice(2, 0.0f);
+					SoundManager.Instance.PlayVoice(SoundManager.TYPE_VOICE_RARE_GET, 0.0f);
 			}
 			else {
 				text_new.text = "NEW!";
-				SoundManager.Instance.PlayVoice(9, 0.0f);
+				SoundManager.Instance.PlayVoice(SoundManager.TYPE_VOICE_CHARA_GET, 0.0f);
 			}
 			
 		}	
@@ -386,7 +386,7 @@ public class TitleGUI : MonoBehaviour
 			chara_level++;
 			text_new.color = new Color(0.6f, 0.6f, 1.0f);
 			text_new.text = "Lv." + ((int)chara_level).ToString();
-			SoundManager.Instance.PlayVoice(7, 0.3f);
+			SoundManager.Instance.PlayVoice(SoundManager.TYPE_VOICE_LEVELUP, 0.3f);
 			yield return new WaitForSeconds(0.1f);
 			CommonManager.Instance.GetPrefab("Prefab/effect_levelup", image_present.transform.position, 2.0f);
 		}
@@ -430,8 +430,8 @@ public class TitleGUI : MonoBehaviour
 				}
 				else if (level < 50)	{
 					DataBaseManager.Instance.setCharaLevel(CommonManager.Instance.getCharaNo(), (int)(level + 1.0f));
-					SoundManager.Instance.PlayVoice(7, 0.3f);
-					SoundManager.Instance.PlaySE(3);
+					SoundManager.Instance.PlayVoice(SoundManager.TYPE_VOICE_LEVELUP, 0.3f);
+					SoundManager.Instance.PlaySE(SoundManager.TYPE_SE_GET);
 					CommonManager.Instance.GetPrefab("Prefab/effect_levelup", new Vector2(image_chara1.transform.position.x, image_chara1.transform.position.y + 0.5f), 2.0f);
 					CommonManager.Instance.GetPrefab("Prefab/effect_sing", new Vector2(image_chara1.transform.position.x, image_chara1.transform.position.y + 0.5f), 3.0f);
 					CommonManager.Instance.Jump(image_chara1);
@@ -460,7 +460,7 @@ public class TitleGUI : MonoBehaviour
 		if (CommonManager.Instance.IsButton(0.2f))
 			return;
 		CommonManager.Instance.ScaleButton(button_tutorial, 0.2f);
-		SoundManager.Instance.PlaySE(7);
+		SoundManager.Instance.PlaySE(SoundManager.TYPE_SE_BUTTON);
 		Tutorial();
 	}
 	
@@ -487,7 +487,7 @@ public class TitleGUI : MonoBehaviour
 		// during another lock.
 		if (CommonManager.Instance.IsButton(0.0f))
 			return;
-		SoundManager.Instance.PlaySE(6);
+		SoundManager.Instance.PlaySE(SoundManager.TYPE_SE_CLOSE);
 		CommonManager.Instance.MoveToX(image_tutorial, 1200.0f, 0.5f, 0.0f, false);
 		is_tutorial_open = false;
 		// is_tutorial is only set on the first play, so closing the tutorial then goes on into the
@@ -601,23 +601,23 @@ public class TitleGUI : MonoBehaviour
 		//喋る
 		switch (UnityEngine.Random.Range(0, 4)) {
 		case 0:
-			SoundManager.Instance.PlayVoice(0, 0.0f);
+			SoundManager.Instance.PlayVoice(SoundManager.TYPE_VOICE_TITLE, 0.0f);
 			break;
 		case 1:
-			SoundManager.Instance.PlayVoice(11, 0.0f);
+			SoundManager.Instance.PlayVoice(SoundManager.TYPE_VOICE_TITLE2, 0.0f);
 			break;
 		case 2:
-			SoundManager.Instance.PlayVoice(12, 0.0f);
+			SoundManager.Instance.PlayVoice(SoundManager.TYPE_VOICE_TITLE3, 0.0f);
 			break;
 		case 3:
-			SoundManager.Instance.PlayVoice(14, 0.0f);
+			SoundManager.Instance.PlayVoice(SoundManager.TYPE_VOICE_TITLE4, 0.0f);
 			break;
 		}
 		// The rain effect is turned off on a random chance.
 		if (CommonManager.Instance.GetRandom(1, 2)) {
 			GameObject.Find("effect_rain").SetActive(false);	
 		}
-		SoundManager.Instance.PlayBGM(1);
+		SoundManager.Instance.PlayBGM(SoundManager.TYPE_BGM_TITLE);
 		TitleMove();
 
 	}
@@ -709,7 +709,7 @@ public class TitleGUI : MonoBehaviour
 					if (CommonManager.Instance.IsButton(1.0f))
 						return;
 					CommonManager.Instance.Jump(col.gameObject);
-					SoundManager.Instance.PlaySE(3);
+					SoundManager.Instance.PlaySE(SoundManager.TYPE_SE_GET);
 					CommonManager.Instance.GetPrefab("Prefab/effect_select", new Vector2(col.transform.position.x, col.transform.position.y + 0.5f), 3.0f);
 				}
 			}
