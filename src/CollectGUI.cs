@@ -156,7 +156,7 @@ public class CollectGUI : MonoBehaviour
         else
         {
             //キャラクター未解放ウィンドウを開いている場合
-            CommonManager.Instance.Twitter(-2);
+            CommonManager.Instance.Twitter(CommonManager.CHARA);
         }
     }
 

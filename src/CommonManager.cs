@@ -76,7 +76,7 @@ public class CommonManager : SingletonMonoBehaviour<CommonManager>
     {
 		// The OMIKUJI share (-1) takes no screenshot, so only the other kinds hide the "TAP"
 		// objects first to keep them out of the image.
-		if (val != -1) {
+		if (val != OMIKUJI) {
 			GameObject[] gameObjects = GameObject.FindGameObjectsWithTag ("TAP");
 			for (int i = 0; i < gameObjects.Length; i++) {
 				gameObjects [i].SetActive (false);
@@ -696,19 +696,19 @@ public class CommonManager : SingletonMonoBehaviour<CommonManager>
         // start, then ping-pongs 30 units from there; any other dir ping-pongs in place.
         switch (dir)
         {
-            case 1:
+            case UP:
                 SetY(obj, 100);
                 y = -30;
                 break;
-            case 2:
+            case LEFT:
                 SetX(obj, -30);
                 x = 30;
                 break;
-            case 3:
+            case DOWN:
                 SetY(obj, 50);
                 y = 30;
                 break;
-            case 4:
+            case RIGHT:
                 SetX(obj, 30);
                 x = -30;
                 break;

@@ -108,7 +108,7 @@ public class PlayGUI : MonoBehaviour
             for (int i = 0; i < MAX_CHARA_COUNT; ++i)
             {
                 // Pause is refused while a chara tile is being carried.
-                if (chara_list[i].getType() == 4) //キャラ連れてると何もできない
+                if (chara_list[i].getType() == CommonManager.TAP) //キャラ連れてると何もできない
                 {
                     return;
                 }
@@ -116,7 +116,7 @@ public class PlayGUI : MonoBehaviour
 
             for (int i = 0; i < MAX_CHARA_COUNT; ++i)
             {
-                if (chara_list[i].getType() != 0)
+                if (chara_list[i].getType() != CommonManager.NONE)
                 {
                     chara_list[i].gameObject.SetActive(false);
                 }
@@ -133,7 +133,7 @@ public class PlayGUI : MonoBehaviour
             SoundManager.Instance.PlaySE(SoundManager.TYPE_SE_BUTTON);
             for (int i = 0; i < MAX_CHARA_COUNT; ++i)
             {
-                if (chara_list[i].getType() != 0)
+                if (chara_list[i].getType() != CommonManager.NONE)
                 {
                     chara_list[i].gameObject.SetActive(true);
                 }
@@ -372,7 +372,7 @@ public class PlayGUI : MonoBehaviour
         if (!is_present && CommonManager.Instance.GetRandom(1, (int)(present / 1.7f + 5f)))
         {
             is_present = true;
-            setRandomChara(-1);
+            setRandomChara(CommonManager.OMIKUJI);
         }
         // The argument runs from MIN_SCORE * 2 = 20 at chara count 0 down to 10 at 100. For
         // example, 50 gives 10 + 50 * 10 / 100 = 15. The draw still needs a count above zero to
@@ -380,7 +380,7 @@ public class PlayGUI : MonoBehaviour
         if (!is_chara && CommonManager.Instance.GetRandom(1, (int)(MIN_SCORE + (100 - CommonManager.Instance.getCharaCount()) * MIN_SCORE / 100)) && CommonManager.Instance.getCharaCount() > 0)
         {
             is_chara = true;
-            setRandomChara(-2);
+            setRandomChara(CommonManager.CHARA);
         }
     }
 
@@ -399,7 +399,7 @@ public class PlayGUI : MonoBehaviour
         {
             count++;
             int no = Random.Range(0, MAX_CHARA_COUNT);
-            if (chara_list[no].getType() == 0)
+            if (chara_list[no].getType() == CommonManager.NONE)
             {
                 chara_list[no].setData(next);
                 return true;
@@ -529,7 +529,7 @@ public class PlayGUI : MonoBehaviour
     {
         switch ( obj.GetComponent<PlayerScript>().Tap(count))
         {
-            case 3:
+            case CommonManager.MISS:
                 // While miss_time is above 0, further misses cost nothing. Each miss starts a 1 s
                 // guard.
                 if (miss_time <= 0)
@@ -542,7 +542,7 @@ public class PlayGUI : MonoBehaviour
                 }
                 break;
 
-            case -1:
+            case CommonManager.OMIKUJI:
                 CommonManager.Instance.GetPrefab("Prefab/effect_ray", new Vector2(obj.transform.position.x, obj.transform.position.y + 0.5f), 2f);
                 CommonManager.Instance.GetPrefab("Prefab/effect_chara", new Vector2(obj.transform.position.x, obj.transform.position.y + 0.5f), 2f);
                 SoundManager.Instance.PlaySE(SoundManager.TYPE_SE_CHARA_BONUS);
@@ -551,13 +551,13 @@ public class PlayGUI : MonoBehaviour
                 miss_time = 0;
                 break;
 
-            case -2: //キャラ
+            case CommonManager.CHARA: //キャラ
 
                 chara = obj;
                 obj.GetComponent<PlayerScript>().setPosition(x,y);
                 break;
 
-            case -3: //正解
+            case CommonManager.ENEMY: //正解
                 UpdateExp();
                 GameObject chara_ins = CommonManager.Instance.GetPrefab("Prefab/effect_chara", new Vector2(obj.transform.position.x, obj.transform.position.y + 0.5f), 2f);
                 AddScore((int)score_time, obj.transform.position.x, obj.transform.position.y + 0.5f);
@@ -828,7 +828,7 @@ public class PlayGUI : MonoBehaviour
         int move_y = 0;
         for (int i = 0; i < chara_list.Count; ++i)
         {
-            if (chara_list[i].getType() == 0)
+            if (chara_list[i].getType() == CommonManager.NONE)
             {
                 continue;
             }

@@ -197,7 +197,7 @@ public class ResultGUI : MonoBehaviour {
 		button_twitter_plus.SetActive( false );
 
 		SoundManager.Instance.PlaySE( SoundManager.TYPE_SE_PRESENT );
-		CommonManager.Instance.Twitter( -1 );
+		CommonManager.Instance.Twitter( CommonManager.OMIKUJI );
 
 	}
 

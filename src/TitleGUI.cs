@@ -49,7 +49,7 @@ public class TitleGUI : MonoBehaviour
 		if (CommonManager.Instance.IsButton(0.2f))
 			return;
 		SoundManager.Instance.PlaySE(SoundManager.TYPE_SE_BUTTON);
-		CommonManager.Instance.Twitter(-3);
+		CommonManager.Instance.Twitter(CommonManager.ENEMY);
 	}
 	
 	public void OnTwitterGet()
