@@ -312,7 +312,7 @@ public class CollectGUI : MonoBehaviour
         text_name.text = CommonManager.Instance.GetName(select_no);
         image_chara.GetComponent<Image>().sprite = CommonManager.Instance.GetSprite(select_no);
         // The star marks the shown character only while it is the one chosen.
-        image_star.SetActive(database_no == select_no ? true : false);
+        image_star.SetActive(database_no == select_no);
         NextEnable();
     }
 

@@ -183,19 +183,19 @@ public class PlayGUI : MonoBehaviour
         player_prefab = Resources.Load<GameObject>("Prefab/Player");
         for (int i = 0; i < MAX_CHARA_COUNT; i++)
         {
-            GameObject game_object = Instantiate(player_prefab) as GameObject;
+            GameObject game_object = Instantiate(player_prefab);
             game_object.transform.SetParent(canvas.transform, false);
             // This lays out a 4 by 4 grid. x runs -400, -134, 132, 398 and y runs 40, -220, -480,
             // -740. Tile names 1 to 16 are parsed back by ScoreFx.
             game_object.transform.localPosition = new Vector2(-400 + 266 * (i % 4), 40 - 260 * (i / 4));
             game_object.name = (i+1).ToString();
-            PlayerScript script = game_object.GetComponent<PlayerScript>() as PlayerScript;
+            PlayerScript script = game_object.GetComponent<PlayerScript>();
             chara_list.Add(script);
         }
 
         score_limit_time = START_SCORE;
-        image_fill = GameObject.Find("Fill").GetComponent<Image>() as Image;
-        slider_script = GameObject.Find("SliderLife").GetComponent<Slider>() as Slider;
+        image_fill = GameObject.Find("Fill").GetComponent<Image>();
+        slider_script = GameObject.Find("SliderLife").GetComponent<Slider>();
         slider_script.value = 1;
 
         image_name = GameObject.Find("ImageName");
@@ -238,11 +238,11 @@ public class PlayGUI : MonoBehaviour
         image_player.GetComponent<Image>().sprite = CommonManager.Instance.GetSprite(CommonManager.Instance.getCharaNo());
         CommonManager.Instance.RotateLoop(image_player, false);
 
-        transform_exp = GameObject.Find("ImageExpBar").GetComponent<RectTransform>() as RectTransform;
+        transform_exp = GameObject.Find("ImageExpBar").GetComponent<RectTransform>();
         exp = DataBaseManager.Instance.getCharaExp(CommonManager.Instance.getCharaNo());
         float level_f = CommonManager.Instance.getLevel(exp);
         level = (int)level_f;
-        text_level = GameObject.Find("TextLevel").GetComponent<Text>() as Text;
+        text_level = GameObject.Find("TextLevel").GetComponent<Text>();
         if (level >=50)
         {
             CommonManager.Instance.setBarPercent(transform_exp, 190, 1);
@@ -559,7 +559,7 @@ public class PlayGUI : MonoBehaviour
 
             case CommonManager.ENEMY: //正解
                 UpdateExp();
-                GameObject chara_ins = CommonManager.Instance.GetPrefab("Prefab/effect_chara", new Vector2(obj.transform.position.x, obj.transform.position.y + 0.5f), 2f);
+                CommonManager.Instance.GetPrefab("Prefab/effect_chara", new Vector2(obj.transform.position.x, obj.transform.position.y + 0.5f), 2f);
                 AddScore((int)score_time, obj.transform.position.x, obj.transform.position.y + 0.5f);
                 setRandomChara(getNextCount());
                 CommonManager.Instance.ScaleButton(image_player, 0.1f);
@@ -736,27 +736,27 @@ public class PlayGUI : MonoBehaviour
                 // The heal is larger when the gauge is lower. At value 0.7, per is 0.3, so the
                 // gauge gains 0.04 + 0.004 = 0.044. Slider clamps the value to its max.
                 slider_script.value += 0.04f + 0.04f * per/3;
-                GameObject one_heal_ins2 = CommonManager.Instance.GetPrefab("Prefab/effect_one_heal", new Vector2(-2.2f + slider_script.value * 4.8f, 2.1f), 2);
+                CommonManager.Instance.GetPrefab("Prefab/effect_one_heal", new Vector2(-2.2f + slider_script.value * 4.8f, 2.1f), 2);
                 break;
             case GAUGE_CHARA_HEAL:
                 per = 1 - slider_script.value;
                 // At value 0.5 the gauge gains 0.08 + 0.02 = 0.10.
                 slider_script.value += 0.08f + 0.08f * per /2;
-                GameObject one_heal_ins3 = CommonManager.Instance.GetPrefab("Prefab/effect_one_heal", new Vector2(-2.2f + slider_script.value * 4.8f, 2.1f), 2);
-                GameObject cure_ins = CommonManager.Instance.GetPrefab("Prefab/effect_chara_heal", new Vector2(-2.2f + slider_script.value * 4.8f, 2.1f), 2);
+                CommonManager.Instance.GetPrefab("Prefab/effect_one_heal", new Vector2(-2.2f + slider_script.value * 4.8f, 2.1f), 2);
+                CommonManager.Instance.GetPrefab("Prefab/effect_chara_heal", new Vector2(-2.2f + slider_script.value * 4.8f, 2.1f), 2);
                 break;
             case GAUGE_HEAL:
                 per = 1 - slider_script.value;
                 // At value 0.5 the gauge gains 0.12 + 0.06 = 0.18.
                 slider_script.value += 0.12f + 0.12f*per;
-                GameObject one_heal_ins = CommonManager.Instance.GetPrefab("Prefab/effect_one_heal",new Vector2(-2.2f + slider_script.value * 4.8f, 2.1f), 2);
-                GameObject heal_ins = CommonManager.Instance.GetPrefab("Prefab/effect_heal", new Vector2(-2.2f + slider_script.value * 4.8f, 2.1f), 2);
+                CommonManager.Instance.GetPrefab("Prefab/effect_one_heal",new Vector2(-2.2f + slider_script.value * 4.8f, 2.1f), 2);
+                CommonManager.Instance.GetPrefab("Prefab/effect_heal", new Vector2(-2.2f + slider_script.value * 4.8f, 2.1f), 2);
                 SoundManager.Instance.PlaySE(SoundManager.TYPE_SE_HEAL);
                 break;
             case GAUGE_MISS:
                 // A miss removes 0.7 at once, so a gauge at or below 0.7 ends the game right here.
                 slider_script.value += -0.7f;
-                GameObject miss_ins = CommonManager.Instance.GetPrefab("Prefab/effect_gauge_miss", new Vector2(-2.2f + slider_script.value * 4.8f, 2.1f), 2);
+                CommonManager.Instance.GetPrefab("Prefab/effect_gauge_miss", new Vector2(-2.2f + slider_script.value * 4.8f, 2.1f), 2);
                 break;
             case GAUGE_NORMAL:
                 // The drain grows with count_max and with how full the gauge is. With count_max 1

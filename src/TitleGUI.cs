@@ -340,7 +340,7 @@ public class TitleGUI : MonoBehaviour
 
 		// The level is read before any write and kept in chara_level. The branches after the 0.8
 		// second wait must see the state from before the draw, so read it only once.
-		float chara_level = (float)DataBaseManager.Instance.getCharaLevel(get_no);
+		float chara_level = DataBaseManager.Instance.getCharaLevel(get_no);
 		// -1 means the character is not owned yet, so it is inserted instead of levelled.
 		if (chara_level == -1.0f) {
 			DataBaseManager.Instance.insertChara(get_no);
