@@ -38,7 +38,7 @@ public class CollectGUI : MonoBehaviour
     {
         //トータルレベル用
         text_comp = GameObject.Find("TextComp").GetComponent<Text>();
-        text_comp.text = DataBaseManager.Instance.getCharaCount().ToString() + "/" + 100.ToString();
+        text_comp.text = DataBaseManager.Instance.getCharaCount().ToString() + "/" + CommonManager.MAX_CHARA.ToString();
         content = GameObject.Find("Content");
         charactor_prefab = Resources.Load("Prefab/Charactor") as GameObject;
         button_title = GameObject.Find("ButtonTitle");
@@ -66,7 +66,7 @@ public class CollectGUI : MonoBehaviour
         database_no = DataBaseManager.Instance.getData("NO");
         no_list.Clear();
         //リストを生成
-        for (int i = 0; i < 101; i++)
+        for (int i = 0; i <= CommonManager.MAX_CHARA; i++)
         {
             GameObject obj_charactor = Instantiate(charactor_prefab);
             obj_charactor.name = i.ToString();

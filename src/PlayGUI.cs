@@ -782,7 +782,7 @@ public class PlayGUI : MonoBehaviour
         SoundManager.Instance.PlayVoice(SoundManager.TYPE_VOICE_READY);
         CommonManager.Instance.ScaleFromTo(GameObject.Find("TextReady"), 0.5f, 1, 0.5f, 0.1f);
         // Charas numbered above 61 get a different cut-in image offset.
-        if (CommonManager.Instance.getCharaNo() > 61)
+        if (CommonManager.Instance.getCharaNo() > CommonManager.MAX_NORMAL_CHARA)
         {
             (image_cutin.transform.FindChild("Image")).transform.localPosition = new Vector2(0, 120);
         }

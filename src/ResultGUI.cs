@@ -241,8 +241,8 @@ public class ResultGUI : MonoBehaviour {
 
 			//ガチャ(レアが出づらくなる)
 			do {
-				get_no = CommonManager.Instance.GetRandomRange( 1, 100, 0 );
-			} while( get_no > 61 && CommonManager.Instance.GetRandom( 2, 3 ) );
+				get_no = CommonManager.Instance.GetRandomRange( 1, CommonManager.MAX_CHARA, 0 );
+			} while( get_no > CommonManager.MAX_NORMAL_CHARA && CommonManager.Instance.GetRandom( 2, 3 ) );
 
 			// -1 marks a character not yet owned, so it is inserted; owned ones gain one level up
 			// to the cap of 50, and at 50 nothing is written.
@@ -277,7 +277,7 @@ public class ResultGUI : MonoBehaviour {
 			if( level == -1 ) {
 				
 				SoundManager.Instance.PlaySE( SoundManager.TYPE_SE_GET_NEW );
-				if( get_no > 61 ) {
+				if( get_no > CommonManager.MAX_NORMAL_CHARA ) {
 					text_new.text = "レア！";
 					SoundManager.Instance.PlayVoice( SoundManager.TYPE_VOICE_RARE_GET );
 				}else {

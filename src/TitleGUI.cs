@@ -334,8 +334,8 @@ public class TitleGUI : MonoBehaviour
 		// GetRandom(2, 3) holds, so numbers above 61 come out less often than the rest. Only
 		// numbers above 61 get the rare label further down.
 		do {
-			get_no = CommonManager.Instance.GetRandomRange(1, 100);
-		} while (get_no > 61 && CommonManager.Instance.GetRandom(2, 3));
+			get_no = CommonManager.Instance.GetRandomRange(1, CommonManager.MAX_CHARA);
+		} while (get_no > CommonManager.MAX_NORMAL_CHARA && CommonManager.Instance.GetRandom(2, 3));
 
 
 		// The level is read before any write and kept in chara_level. The branches after the 0.8
@@ -369,7 +369,7 @@ public class TitleGUI : MonoBehaviour
 		if (chara_level == -1.0f) {
 			SoundManager.Instance.PlaySE(SoundManager.TYPE_SE_GET_NEW);
 			//新規Lv1取得
-			if (get_no > 61) {
+			if (get_no > CommonManager.MAX_NORMAL_CHARA) {
 					//レア
 					text_new.text = "レア！";
 					SoundManager.Instance.PlayVoice(SoundManager.TYPE_VOICE_RARE_GET, 0.0f);
