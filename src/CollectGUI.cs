@@ -348,14 +348,14 @@ public class CollectGUI : MonoBehaviour
                     return;
                 }
                 // Colliders tagged Player are list entries, whose names are their numbers.
-                int a = int.Parse(collider.name);
+                int no = int.Parse(collider.name);
                 // Taps on the list are ignored while the detail window is open.
                 if (!is_open)
                 {
                     //キャラ詳細画面を開いていない時
-                    if (collider.name == "0" || DataBaseManager.Instance.getCharaLevel(a) >= 0)
+                    if (collider.name == "0" || DataBaseManager.Instance.getCharaLevel(no) >= 0)
                     {
-                        select_no = a;
+                        select_no = no;
                         // Tapping random chooses it at once instead of opening the window.
                         if (select_no == 0)
                         {

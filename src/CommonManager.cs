@@ -413,7 +413,7 @@ public class CommonManager : SingletonMonoBehaviour<CommonManager>
     {
         obj.transform.localPosition = new Vector2(x, y);
     }
-    public void MoveToX(GameObject obj, float to_x, float time, float delay = 0.0f, bool liner = false)
+    public void MoveToX(GameObject obj, float to_x, float time, float delay = 0.0f, bool linear = false)
     {
         Hashtable hash = new Hashtable();
         hash.Add("x", to_x);
@@ -423,7 +423,7 @@ public class CommonManager : SingletonMonoBehaviour<CommonManager>
         {
             hash.Add("delay", delay);
         }
-        if (liner)
+        if (linear)
         {
             // Leaving this out keeps iTween's default ease.
             hash.Add("EaseType", iTween.EaseType.linear);
@@ -629,17 +629,17 @@ public class CommonManager : SingletonMonoBehaviour<CommonManager>
     /// <param name="obj">Object.</param>
     /// <param name="x">The x coordinate.</param>
     /// <param name="y">The y coordinate.</param>
-    public void SetLoalPosition(GameObject obj, float x, float y)
+    public void SetLocalPosition(GameObject obj, float x, float y)
     {
         obj.transform.localPosition = new Vector2(x, y);
     }
-    public void SetLoalPositionPlusX(GameObject obj, float x)
+    public void SetLocalPositionPlusX(GameObject obj, float x)
     {
-        SetLoalPosition(obj, obj.transform.localPosition.x + x, obj.transform.localPosition.y);
+        SetLocalPosition(obj, obj.transform.localPosition.x + x, obj.transform.localPosition.y);
     }
-    public void SetLoalPositionPlusY(GameObject obj, float y)
+    public void SetLocalPositionPlusY(GameObject obj, float y)
     {
-        SetLoalPosition(obj, obj.transform.localPosition.x, obj.transform.localPosition.y + y);
+        SetLocalPosition(obj, obj.transform.localPosition.x, obj.transform.localPosition.y + y);
     }
     /// <summary>
     /// オブジェクトをジャンプさせる
