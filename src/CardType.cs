@@ -1,15 +1,15 @@
 /// <summary>
-/// カードの種類（PlayGUI.Tapの分岐とCommonManagerの定数に合わせる）
+/// カードの種類（値はCommonManagerの定数から取る）
 /// </summary>
 public enum E_CARD
 {
-	ARA = -3,   //アラベスク（数字）カード
-	DIR = -2,   //方向指定カード
-	OHUDA = -1, //陰陽符
-	NONE = 0,   //空
-	TAP = 4,    //タップ済み
-	PINK = -1,  //数字カードの絵（GetSprite: enemy1）
-	BLUE = -2,  //数字カードの絵（GetSprite: enemy2）
+	ARA = CommonManager.ENEMY,   //アラベスク（数字）カード
+	DIR = CommonManager.CHARA,   //方向指定カード
+	OHUDA = CommonManager.OMIKUJI, //陰陽符
+	NONE = CommonManager.NONE,   //空
+	TAP = CommonManager.TAP,    //タップ済み
+	PINK = CommonManager.OMIKUJI,  //数字カードの絵（GetSprite: enemy1）
+	BLUE = CommonManager.CHARA,  //数字カードの絵（GetSprite: enemy2）
 }
 
 /// <summary>
@@ -17,8 +17,8 @@ public enum E_CARD
 /// </summary>
 public enum E_SET
 {
-	OHUDA = -1,
-	DIR = -2,
+	OHUDA = CommonManager.OMIKUJI,
+	DIR = CommonManager.CHARA,
 }
 
 /// <summary>
@@ -26,11 +26,11 @@ public enum E_SET
 /// </summary>
 public enum E_DIR
 {
-	NONE = 0,
-	UP = 1,
-	LEFT = 2,
-	DOWN = 3,
-	RIGHT = 4,
+	NONE = CommonManager.NONE,
+	UP = CommonManager.UP,
+	LEFT = CommonManager.LEFT,
+	DOWN = CommonManager.DOWN,
+	RIGHT = CommonManager.RIGHT,
 }
 
 /// <summary>
@@ -38,6 +38,6 @@ public enum E_DIR
 /// </summary>
 public enum E_RETURN
 {
-	NONE = 0,
-	MISS = 3,
+	NONE = CommonManager.NONE,
+	MISS = CommonManager.MISS,
 }
